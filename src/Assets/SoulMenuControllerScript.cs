@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using LitJson;
-using Stores;
 
 public class SoulMenuControllerScript : MenuControllerScript {
 

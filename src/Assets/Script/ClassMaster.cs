@@ -557,6 +557,30 @@ public class GetData{
     public List<Item> getItem = new List<Item>();
     //得た素材
     public List<int> getMaterial = new List<int>();
+    //到達階層(ダンジョン内の何階目か)
+    public int floor;
+    //得た経験値・ゴールド・ソウルストーン
+    public int exp;
+    public int gold;
+    public int soul;
+    //主人公のHP/SP
+    public int hp;
+    public int sp;
+    //仲間のインデックスとHP/SP(-1:なし)
+    public int comIdx;
+    public int comHp;
+    public int comSp;
+    //消滅ゲージ・消滅カウント・階層・乱数シード
+    public int clearRate;
+    public int elimCount;
+    public int layer;
+    public int seed;
+    //中断セーブ区分(0:なし)
+    public int saveKbn;
+    //得たアイテム・武器・アクセサリ
+    public List<Item> itemList = new List<Item>();
+    public List<Weapon> weaponList = new List<Weapon>();
+    public List<Acc> accList = new List<Acc>();
 }
 
 // フレンドデータ

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Stores;
 
 public class ChinaScript : Human {
 	public GameObject target;

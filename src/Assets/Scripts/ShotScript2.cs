@@ -16,6 +16,8 @@ public class ShotScript2 : MonoBehaviour {
     public float fireTime = 1.0f;
     private List<int> hitList = new List<int>();
     public string targetTag = "EnemyParent";
+    public float rate = 1.0f;
+    public float knockbackValue = 0f;
 
     // Use this for initialization
     void Start()
@@ -60,6 +62,9 @@ public class ShotScript2 : MonoBehaviour {
             c.gameObject.tag == "CompanionParent")) ||
             (this.targetTag != "PlayerParent" && c.gameObject.tag == this.targetTag)
             ) {
+            if (this.parentObject == null) {
+                return;
+            }
             //既に与ダメージ処理を行っている場合には処理を抜ける。
             if (this.hitList.Contains(c.gameObject.GetInstanceID())) {
                 return;   
@@ -80,8 +85,8 @@ public class ShotScript2 : MonoBehaviour {
                 dmgRate = 1.5f;
             }
 
-            int dmg = c.gameObject.GetComponent<Character>().chrParam.SetDamage(this.parentObject.GetComponent<Character>().chrParam, dmgRate);
-            c.gameObject.GetComponent<Character>().Damage(dmg, Vector3.zero, hitCenter, 3);
+            int dmg = c.gameObject.GetComponent<Character>().chrParam.SetDamage(this.parentObject.GetComponent<Character>().chrParam, dmgRate * this.rate);
+            c.gameObject.GetComponent<Character>().Damage(dmg, gameObject.transform.rotation * Vector3.forward * this.knockbackValue, hitCenter, 3);
 
             this.hitList.Add(c.gameObject.GetInstanceID());
         }
@@ -95,7 +100,7 @@ public class ShotScript2 : MonoBehaviour {
             return;
         }
 
-        if (Time.timeSinceLevelLoad - startTime > this.fireTime) {
+        if (Time.timeSinceLevelLoad - startTime > this.fireTime || this.parentObject == null) {
             gameObject.transform.position += gameObject.transform.rotation * Vector3.forward * 0.5f;
         } else {
             if (this.parentObject2 == null) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 using System.Linq;
 
 public class SummonGolem : Human {

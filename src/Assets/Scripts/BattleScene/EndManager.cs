@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI ;
 using UnityEngine.SceneManagement ;
-using PrepareScript ;
+using static PrepareScript ;
 
 public class EndManager : MonoBehaviour {
 	[System.NonSerialized]

@@ -417,7 +417,7 @@ public class Character : MonoBehaviour
                         effectObject2.transform.position = attackerObj.transform.position;
                         Destroy(effectObject2, 2f);
                         //回復値をダメージ数値の分プラスにする
-                        chrParam.AddHp(damage);
+                        chrParam.AddSp(damage);
                         break;
 
                 }

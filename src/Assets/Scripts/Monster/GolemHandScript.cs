@@ -74,7 +74,7 @@ public class GolemHandScript : MonoBehaviour
 							Character person = c.gameObject.GetComponent<Character>();
 							
 							// ダメージ計算
-							int damage = person.chrParam.SetDamage(person.chrParam, 1.0f);
+							int damage = person.chrParam.SetDamage(this.golemObj.chrParam, 1.0f);
 
 							c.gameObject.GetComponent<Character>().Damage(damage, qua * Vector3.forward * 20, hitPosition, 0, null);
                         }

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI ;
 using UnityEngine.SceneManagement ;
-using CommonScript ; 
-using PrepareScript ;
-using ResultScript ;
+using static PrepareScript ;
 
 public class EndManagerTutorial : MonoBehaviour {
 	[System.NonSerialized]
@@ -21,14 +19,14 @@ public class EndManagerTutorial : MonoBehaviour {
 	[System.NonSerialized]
 	public GameObject gateObject;
 
-	private TutorialPlayer player;
+	private Player player;
 	
 	// Use this for initialization
 	void Start () {
 		fade = Fade.Instance;
 		
 		var p = GameObject.Find ("Player");
-		player = p.GetComponent<TutorialPlayer> ();
+		player = p.GetComponent<Player> ();
 	}
 	
 	// Update is called once per frame

@@ -217,7 +217,7 @@ public class WoodManScript : Character
 
                     GameObject gameObjSnake = Instantiate(Resources.Load("Prefabs/Monster/WoodMan") as GameObject);
 
-                    gameObjSnake.GetComponent<Human>().recoverDropFlg = true;
+                    gameObjSnake.GetComponent<WoodManScript>().recoverDropFlg = true;
 
                     gameObjSnake.transform.position = new Vector3(x1, 1, z1);
 
@@ -231,7 +231,7 @@ public class WoodManScript : Character
 
                     GameObject gameObjSnake2 = Instantiate(Resources.Load("Prefabs/Monster/WoodMan") as GameObject);
 
-                    gameObjSnake2.GetComponent<Human>().recoverDropFlg = true;
+                    gameObjSnake2.GetComponent<WoodManScript>().recoverDropFlg = true;
 
                     gameObjSnake2.transform.position = new Vector3(x2, 1, z2);
 
@@ -244,7 +244,7 @@ public class WoodManScript : Character
 
                     GameObject gameObjSnake3 = Instantiate(Resources.Load("Prefabs/Monster/WoodMan") as GameObject);
 
-                    gameObjSnake3.GetComponent<Human>().recoverDropFlg = true;
+                    gameObjSnake3.GetComponent<WoodManScript>().recoverDropFlg = true;
 
                     gameObjSnake3.transform.position = new Vector3(x3, 1, z3);
                 }

@@ -226,14 +226,14 @@ public class ResultInitScript : MonoBehaviour
             wTargetExp = wTargetExp + (int)(wLv * (wLv - 1) * 0.5f);
         }
         form.AddField("itemCount", DataManagerScript.Instance.getData.itemList.Count());
-        int item=0;
+        int itemNo=0;
         foreach (Item data in DataManagerScript.Instance.getData.itemList)
         {
-            item++;
-            form.AddField("itemType_" + item, data.type);
-            form.AddField("itemSeq_" + item, data.seq);
-            form.AddField("itemNum_" + item, data.num);
-            form.AddField("itemName_" + item, data.name);
+            itemNo++;
+            form.AddField("itemType_" + itemNo, data.type);
+            form.AddField("itemSeq_" + itemNo, data.seq);
+            form.AddField("itemNum_" + itemNo, data.num);
+            form.AddField("itemName_" + itemNo, data.name);
         }
         form.AddField("weaponCount", DataManagerScript.Instance.getData.weaponList.Count());
         for (int i = 0; i < DataManagerScript.Instance.getData.weaponList.Count(); i++)

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+//雑魚敵のsearchObj(子オブジェクト)に付ける探索トリガー
+//主人公か仲間が範囲に入ったら親の敵に攻撃を始めさせる
+public class EnemySearchObjScript : MonoBehaviour
+{
+    public Character pc;
+
+    void Start ()
+    {
+        if (pc == null)
+        {
+            pc = transform.parent.GetComponent<Character>();
+        }
+    }
+
+    void Update ()
+    {
+
+    }
+
+    protected virtual void OnTriggerStay(Collider c)
+    {
+        if (c.gameObject.tag == "PlayerParent" || c.gameObject.tag == "CompanionParent")
+        {
+            if (pc.atkKbn == 0 && !pc.chrParam.backFlg && pc.chrParam.hp > 0 && pc.modelObject.activeSelf)
+            {
+                if (pc.GetAnim() != null)
+                {
+                    pc.GetAnim().SetTrigger("Slash1");
+                }
+
+                pc.atkKbn = 1;
+            }
+        }
+    }
+}

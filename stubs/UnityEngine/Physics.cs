@@ -1,0 +1,218 @@
+// Stand-in for Unity's physics: every Collider is a sphere around its object (size from its scale); overlapping
+// enabled colliders get OnTriggerEnter/Stay/Exit on both objects' scripts each frame; Rigidbody.velocity moves its
+// object; Physics.Raycast hits the ground plane y = 0 and colliders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public partial class Collider : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public Vector3 center { get; set; }
+        public PhysicMaterial material { get; set; }
+        public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParentStrict<Rigidbody>(); } }
+        internal virtual float LocalRadius { get { return 0.5f; } }
+        internal float Radius
+        {
+            get { var s = transform.lossyScale; return LocalRadius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); }
+        }
+        internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+        public Bounds bounds { get { var r = Radius; return new Bounds(WorldCenter, new Vector3(2 * r, 2 * r, 2 * r)); } }
+        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
+        public Vector3 ClosestPoint(Vector3 p)
+        {
+            var d = p - WorldCenter;
+            return d.magnitude <= Radius ? p : WorldCenter + d.normalized * Radius;
+        }
+    }
+    public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; internal override float LocalRadius { get { return radius; } } }
+    public partial class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override float LocalRadius { get { return Math.Max(size.x, Math.Max(size.y, size.z)) * 0.5f; } }
+    }
+    public partial class CapsuleCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        internal override float LocalRadius { get { return Math.Max(radius, height * 0.5f); } }
+    }
+    public partial class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
+    public partial class CharacterController : Collider { public float radius { get; set; } = 0.5f; }
+    public partial class Collider2D : Behaviour { public bool isTrigger { get; set; } }
+    public partial class BoxCollider2D : Collider2D { }
+    public partial class CircleCollider2D : Collider2D { }
+    public class PhysicMaterial : Object { }
+
+    public enum RigidbodyConstraints { None = 0, FreezePositionY = 4, FreezeRotation = 112, FreezeAll = 126 }
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+    public partial class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public RigidbodyConstraints constraints { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
+        public void AddForce(Vector3 f, ForceMode mode)
+        {
+            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? f / (mode == ForceMode.Impulse ? mass : 1f) : f * Time.deltaTime / mass;
+        }
+        public void MovePosition(Vector3 p) { transform.position = p; }
+        public void MoveRotation(Quaternion q) { transform.rotation = q; }
+        public void Sleep() { velocity = Vector3.zero; }
+        public void WakeUp() { }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float d) { return origin + direction * d; }
+    }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) { return m.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        public static int NameToLayer(string name)
+        {
+            int i = names.IndexOf(name);
+            if (i < 0) { names.Add(name); i = names.Count - 1; }
+            return i;
+        }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
+        public static int GetMask(params string[] layers) { int m = 0; foreach (var l in layers) m |= 1 << NameToLayer(l); return m; }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static IEnumerable<Collider> Live()
+        {
+            return Engine.SceneObjects().Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed);
+        }
+
+        internal static void Step(float dt)
+        {
+            foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+                if (!rb.isKinematic && !rb.destroyed && rb.velocity != Vector3.zero) rb.transform.position += rb.velocity * dt;
+
+            var cols = Live().ToList();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < cols.Count; i++)
+                for (int j = i + 1; j < cols.Count; j++)
+                {
+                    Collider a = cols[i], b = cols[j];
+                    if (a.gameObject == b.gameObject) continue;
+                    var ra = a.attachedRigidbody; var rb = b.attachedRigidbody;
+                    if (ra != null && ra == rb) continue;
+                    if ((a.WorldCenter - b.WorldCenter).magnitude > a.Radius + b.Radius) continue;
+                    var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+                    now.Add(key);
+                }
+            foreach (var p in now)
+            {
+                string msg = touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter";
+                Send(p.Item1, p.Item2, msg);
+                Send(p.Item2, p.Item1, msg);
+            }
+            foreach (var p in touching.Where(p => !now.Contains(p)).ToList())
+            {
+                if (p.Item1.destroyed || p.Item2.destroyed) continue;
+                Send(p.Item1, p.Item2, "OnTriggerExit");
+                Send(p.Item2, p.Item1, "OnTriggerExit");
+            }
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        // the message goes to the collider's object and, when it belongs to a rigidbody further up, to that object too
+        static void Send(Collider self, Collider other, string msg)
+        {
+            if (self.destroyed || other.destroyed || !self.gameObject.activeInHierarchy) return;
+            var targets = new List<GameObject> { self.gameObject };
+            var rb = self.attachedRigidbody;
+            if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
+            foreach (var go in targets)
+                foreach (var mb in go.components.OfType<MonoBehaviour>().ToList())
+                    if (!mb.destroyed && mb.enabled && mb.started) Messages.Call(mb, msg, other);
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity)
+        {
+            return Raycast(origin, direction, out hit, maxDistance, -1);
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
+        {
+            hit = new RaycastHit();
+            var d = direction.normalized;
+            float best = maxDistance;
+            bool found = false;
+            foreach (var c in Live())
+            {
+                if (((1 << c.gameObject.layer) & layerMask) == 0) continue;
+                var oc = origin - c.WorldCenter;
+                float b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - c.Radius * c.Radius;
+                float disc = b * b - cc;
+                if (disc < 0) continue;
+                float t = -b - (float)Math.Sqrt(disc);
+                if (t < 0) t = -b + (float)Math.Sqrt(disc);
+                if (t < 0 || t > best) continue;
+                best = t; found = true;
+                hit = new RaycastHit { point = origin + d * t, distance = t, collider = c, normal = (origin + d * t - c.WorldCenter).normalized };
+            }
+            if (d.y < -1e-6f)
+            {
+                float t = -origin.y / d.y;
+                if (t >= 0 && t < best) { hit = new RaycastHit { point = origin + d * t, distance = t, normal = Vector3.up }; found = true; }
+            }
+            return found;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity)
+        {
+            return Raycast(origin, direction, out _, maxDistance);
+        }
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity)
+        {
+            return Raycast(ray.origin, ray.direction, out hit, maxDistance);
+        }
+        public static Collider[] OverlapSphere(Vector3 p, float r)
+        {
+            return Live().Where(c => (c.WorldCenter - p).magnitude <= r + c.Radius).ToArray();
+        }
+    }
+
+    public static class PhysicsExtensions
+    {
+        internal static T GetComponentInParentStrict<T>(this GameObject go) where T : Component
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+                foreach (var c in t.gameObject.components) if (c is T x && !c.destroyed) return x;
+            return null;
+        }
+    }
+}
