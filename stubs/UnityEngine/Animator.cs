@@ -232,7 +232,7 @@ namespace UnityEngine
         static StateMachineBehaviour MakeBehaviour(string typeName, JsonElement fields)
         {
             var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(x => x != null && typeof(StateMachineBehaviour).IsAssignableFrom(x));
-            if (t == null) { Debug.LogWarning("animator data: no StateMachineBehaviour " + typeName + Environment.StackTrace); return null; }
+            if (t == null) { Debug.LogWarning("animator data: no StateMachineBehaviour " + typeName); return null; }
             var b = (StateMachineBehaviour)Activator.CreateInstance(t, true);
             b.name = typeName;
             if (fields.ValueKind == JsonValueKind.Object)
@@ -291,21 +291,20 @@ namespace UnityEngine
 
         static Dictionary<string, AnimData> all;
         static string loadedPath;
-        static DateTime loadedStamp;
 
         public static AnimData Find(string name)
         {
-            var path = Path.Combine(Engine.ResourcesPath, "animators.json");
-            var stamp = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
-            if (all == null || path != loadedPath || stamp != loadedStamp)
+            var path = Engine.ResourcesPath;
+            if (all == null || path != loadedPath)
             {
                 all = new Dictionary<string, AnimData>();
-                loadedPath = path; loadedStamp = stamp;
-                if (File.Exists(path))
-                {
-                    var doc = JsonDocument.Parse(File.ReadAllText(path), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
-                    foreach (var c in doc.RootElement.EnumerateObject()) all[c.Name] = Parse(c.Value.Clone());
-                }
+                loadedPath = path;
+                if (Directory.Exists(path))
+                    foreach (var file in Directory.GetFiles(path, "animators*.json").OrderBy(f => f))
+                    {
+                        var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+                        foreach (var c in doc.RootElement.EnumerateObject()) all[c.Name] = Parse(c.Value.Clone());
+                    }
             }
             return name != null && all.TryGetValue(name, out var d) ? d : null;
         }
