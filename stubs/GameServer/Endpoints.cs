@@ -68,6 +68,8 @@ namespace GameServerStub
                 case "rcv_item": return Change(f, a => RcvItem(a, f));
                 case "update_purchase2": return Change(f, a => UpdatePurchase(a, f));
                 case "update_result2": return Change(f, a => UpdateResult(a, f));
+                case "update_equip": return Change(f, a => UpdateEquip(a, f));
+                case "update_event": return Change(f, a => { a.User.EVENT_LAYER = f.Int("eventLayer"); return "OK"; });
                 // the old soul menu (SoulMenuControllerScript_bak)
                 case "extractSoul": return Change(f, a => ExtractSoul(a, f));
                 case "combine_soul": return Change(f, a => CombineSoul(a, f));
@@ -106,6 +108,16 @@ namespace GameServerStub
             string reply = answer(a);
             if (!reply.StartsWith("ERR")) changed = true;
             return reply;
+        }
+
+        // update_equip.php (CommonManagerScript.EquipItem): the main soul, and the soul's weapon and accessories.
+        static string UpdateEquip(Account a, Form f)
+        {
+            var soul = a.Souls.Find(s => s.SEQ == f.Int("soulSeq"));
+            if (soul == null) return "ERR_NO_SOUL";
+            soul.WEAPON_SEQ = f.Int("weaponSeq"); soul.ACC1_SEQ = f.Int("acc1Seq"); soul.ACC2_SEQ = f.Int("acc2Seq");
+            if (f.Has("mainSoulSeq")) a.User.SOUL_SEQ = f.Int("mainSoulSeq");
+            return "OK";
         }
 
         // Pays money in gold (buyType 0) or soul stones (buyType 1); false when short.

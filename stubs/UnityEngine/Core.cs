@@ -145,7 +145,7 @@ namespace UnityEngine
 
         static bool IsEngineType(Type t)
         {
-            return t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract
+            return (t.Assembly == typeof(GameObject).Assembly || t.Namespace == "TextFx") && !t.IsAbstract
                 && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component);
         }
 

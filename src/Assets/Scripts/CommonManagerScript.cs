@@ -12,10 +12,11 @@ using System.Linq;
 // 追加したサーバー側の受け口(既存のPHPにないもの)
 //   update_equip.php : userSeq, mainSoulSeq, soulSeq, weaponSeq, acc1Seq, acc2Seq → "OK" / "ERR..."
 //   update_event.php : userSeq, eventLayer                                        → "OK" / "ERR..."
-// SetWeaponData / SetAccData がフォームに足す項目(n は 1 から)
-//   武器   : weaponSeq_n, weaponType_n, rare_n, name_n, hp_n, sp_n, atk_n, def_n, acc_n, eva_n,
-//            spAbility1_n..spAbility3_n, spValue1_1_n..spValue3_3_n, equipSkill1_n, equipSkill2_n, gold_n
-//   装飾品 : accSeq_n, rare_n, name_n, hp_n ... eva_n, spAbility1_n.., spValue1_1_n.., gold_n
+// SetWeaponData / SetAccData がフォームに足す項目(n は 1 から。リザルトでは武器と装飾品が同じフォームに入るので頭に種類を付ける)
+//   武器   : weaponSeq_n, weaponType_n, weaponRare_n, weaponName_n, weaponHp_n, weaponSp_n, weaponAtk_n, weaponDef_n,
+//            weaponAcc_n, weaponEva_n, weaponSpAbility1_n..3_n, weaponSpValue1_1_n..3_3_n,
+//            weaponEquipSkill1_n, weaponEquipSkill2_n, weaponGold_n
+//   装飾品 : accSeq_n, accRare_n, accName_n, accHp_n ... accEva_n, accSpAbility1_n.., accSpValue1_1_n.., accGold_n
 // 能力SEQ(ソウル・武器・装飾品の特殊/一般能力共通)
 //   1:クリティカル率 2:ガード率 3:先制率 4:SP消費減少 5:回復量 6:雷 7:火 8:氷 9:毒 10:HP回復 11:SP回復
 public class CommonManagerScript : MonoBehaviour
@@ -542,10 +543,10 @@ public class CommonManagerScript : MonoBehaviour
 		float rate = GetRollRate (rare, wm.fromFloor);
 		form.AddField ("weaponSeq" + s, wm.seq);
 		form.AddField ("weaponType" + s, wm.weaponType);
-		form.AddField ("rare" + s, rare);
-		form.AddField ("name" + s, wm.name ?? string.Empty);
-		AddRolledParam (form, s, rate, wm.hp, wm.sp, wm.atk, wm.def, wm.acc, wm.eva);
-		AddRolledAbility (form, s, rare, new int[] {
+		form.AddField ("weaponRare" + s, rare);
+		form.AddField ("weaponName" + s, wm.name ?? string.Empty);
+		AddRolledParam (form, "weapon", s, rate, wm.hp, wm.sp, wm.atk, wm.def, wm.acc, wm.eva);
+		AddRolledAbility (form, "weapon", s, rare, new int[] {
 			wm.uqAbility1, wm.uqValue1_1, wm.uqValue1_2, wm.uqValue1_3,
 			wm.uqAbility2, wm.uqValue2_1, wm.uqValue2_2, wm.uqValue2_3,
 			wm.uqAbility3, wm.uqValue3_1, wm.uqValue3_2, wm.uqValue3_3 });
@@ -554,9 +555,9 @@ public class CommonManagerScript : MonoBehaviour
 		do {
 			skill2 = decideSkill ();
 		} while (skill1 == skill2);
-		form.AddField ("equipSkill1" + s, skill1);
-		form.AddField ("equipSkill2" + s, skill2);
-		form.AddField ("gold" + s, (int)(wm.gold * RARE_RATE [Mathf.Clamp (rare, 1, 4)]));
+		form.AddField ("weaponEquipSkill1" + s, skill1);
+		form.AddField ("weaponEquipSkill2" + s, skill2);
+		form.AddField ("weaponGold" + s, (int)(wm.gold * RARE_RATE [Mathf.Clamp (rare, 1, 4)]));
 	}
 
 	// 装飾品を作る：マスタ・レア度・今の階層から能力を決めてフォームに入れる
@@ -566,14 +567,14 @@ public class CommonManagerScript : MonoBehaviour
 		string s = "_" + n;
 		float rate = GetRollRate (rare, am.fromFloor);
 		form.AddField ("accSeq" + s, am.seq);
-		form.AddField ("rare" + s, rare);
-		form.AddField ("name" + s, am.name ?? string.Empty);
-		AddRolledParam (form, s, rate, am.hp, am.sp, am.atk, am.def, am.acc, am.eva);
-		AddRolledAbility (form, s, rare, new int[] {
+		form.AddField ("accRare" + s, rare);
+		form.AddField ("accName" + s, am.name ?? string.Empty);
+		AddRolledParam (form, "acc", s, rate, am.hp, am.sp, am.atk, am.def, am.acc, am.eva);
+		AddRolledAbility (form, "acc", s, rare, new int[] {
 			am.uqAbility1, am.uqValue1_1, am.uqValue1_2, am.uqValue1_3,
 			am.uqAbility2, am.uqValue2_1, am.uqValue2_2, am.uqValue2_3,
 			am.uqAbility3, am.uqValue3_1, am.uqValue3_2, am.uqValue3_3 });
-		form.AddField ("gold" + s, (int)(am.gold * RARE_RATE [Mathf.Clamp (rare, 1, 4)]));
+		form.AddField ("accGold" + s, (int)(am.gold * RARE_RATE [Mathf.Clamp (rare, 1, 4)]));
 	}
 
 	// 深い階ほど・レア度が高いほど強くなる
@@ -583,24 +584,24 @@ public class CommonManagerScript : MonoBehaviour
 		return (1f + Mathf.Max (0, layer - fromFloor) * 0.05f) * RARE_RATE [Mathf.Clamp (rare, 1, 4)];
 	}
 
-	private void AddRolledParam (WWWForm form, string s, float rate, int hp, int sp, int atk, int def, int acc, int eva)
+	private void AddRolledParam (WWWForm form, string pre, string s, float rate, int hp, int sp, int atk, int def, int acc, int eva)
 	{
-		string[] names = { "hp", "sp", "atk", "def", "acc", "eva" };
+		string[] names = { "Hp", "Sp", "Atk", "Def", "Acc", "Eva" };
 		int[] values = { hp, sp, atk, def, acc, eva };
 		for (int i = 0; i < names.Length; i++) {
-			form.AddField (names [i] + s, Mathf.RoundToInt (values [i] * rate * Random.Range (0.9f, 1.1f)));
+			form.AddField (pre + names [i] + s, Mathf.RoundToInt (values [i] * rate * Random.Range (0.9f, 1.1f)));
 		}
 	}
 
 	// レア度-1個(ノーマル0～レジェンド3)の特殊能力が付く
-	private void AddRolledAbility (WWWForm form, string s, int rare, int[] abilities)
+	private void AddRolledAbility (WWWForm form, string pre, string s, int rare, int[] abilities)
 	{
 		int count = Mathf.Clamp (rare - 1, 0, 3);
 		for (int i = 0; i < 3; i++) {
 			bool use = i < count;
-			form.AddField ("spAbility" + (i + 1) + s, use ? abilities [i * 4] : 0);
+			form.AddField (pre + "SpAbility" + (i + 1) + s, use ? abilities [i * 4] : 0);
 			for (int j = 1; j <= 3; j++) {
-				form.AddField ("spValue" + (i + 1) + "_" + j + s, use ? abilities [i * 4 + j] : 0);
+				form.AddField (pre + "SpValue" + (i + 1) + "_" + j + s, use ? abilities [i * 4 + j] : 0);
 			}
 		}
 	}
