@@ -60,9 +60,10 @@ public static class Program
                     break;
                 }
             case "wait": Engine.Run(F(1)); break;
+            case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); Engine.Run(0.5f); break;
             case "look": Console.Write(HostGame.Look()); break;
             case "quit": Application.Quit(); return false;
-            default: Console.WriteLine("commands: tap X Y | hold X Y S | swipe X1 Y1 X2 Y2 [S] | click NAME | type NAME TEXT | wait S | look | quit"); break;
+            default: Console.WriteLine("commands: tap X Y | hold X Y S | swipe X1 Y1 X2 Y2 [S] | click NAME | type NAME TEXT | wait S | scene NAME | look | quit"); break;
         }
         return true;
     }

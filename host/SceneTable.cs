@@ -17,6 +17,7 @@ public static partial class SceneTable
         Engine.Scenes["TutorialScene"] = TutorialScene;
         Engine.Scenes["EventScene"] = EventScene;
         Engine.Scenes["ResultScene"] = ResultScene;
+        Engine.Scenes["ToolScene"] = ToolScene;
     }
 
     // ---- building blocks ----

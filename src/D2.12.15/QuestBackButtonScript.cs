@@ -13,7 +13,7 @@ public class QuestBackButtonScript : MonoBehaviour {
 
 	public void OnClick() {
 		GameObject menu = GameObject.FindGameObjectWithTag ("Menu");
-		if (menu.GetComponent<MenuScript> ().state == MenuScript.StateType.QuestDetail) {
+		if (menu.GetComponent<MenuScript> ().state == MenuScript.StateType.Main) {
 			GameObject camera = GameObject.Find ("ZoomCamera(Clone)");
 			Destroy (menu);
 			Destroy (camera);

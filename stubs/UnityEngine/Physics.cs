@@ -119,7 +119,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
-                if (!rb.isKinematic && !rb.destroyed && rb.velocity != Vector3.zero) rb.transform.position += rb.velocity * dt;
+                if (!rb.isKinematic && !rb.destroyed) Move(rb, dt);
 
             var cols = Live().ToList();
             var now = new HashSet<(Collider, Collider)>();
@@ -148,6 +148,26 @@ namespace UnityEngine
             }
             touching.Clear();
             touching.UnionWith(now);
+        }
+
+        // velocity moves the body; with gravity it falls back to the ground (y = 0) and slows there (friction about 0.6 g)
+        static void Move(Rigidbody rb, float dt)
+        {
+            var t = rb.transform;
+            var v = rb.velocity;
+            bool airborne = t.position.y > 0.001f || v.y > 0;
+            if (rb.useGravity && airborne) v += gravity * dt;
+            if (v == Vector3.zero) return;
+            var p = t.position + v * dt;
+            if (rb.useGravity && airborne && p.y < 0 && t.position.y >= 0) { p.y = 0; v.y = 0; }
+            t.position = p;
+            if (rb.useGravity && p.y <= 0.001f)
+            {
+                var flat = new Vector3(v.x, 0, v.z);
+                flat = flat.normalized * Math.Max(0f, flat.magnitude - 6f * dt);
+                v = new Vector3(flat.x, v.y, flat.z);
+            }
+            rb.velocity = v / (1f + rb.drag * dt);
         }
 
         // the message goes to the collider's object and, when it belongs to a rigidbody further up, to that object too

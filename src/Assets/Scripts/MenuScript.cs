@@ -25,7 +25,7 @@ public class MenuScript : MonoBehaviour {
 	}
 
 	public enum StateType{
-		Main,Detail,GrandDetail,QuestDetail
+		Main,Detail,GrandDetail
 	}
 
 }

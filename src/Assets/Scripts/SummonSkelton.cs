@@ -57,6 +57,7 @@ public class SummonSkelton : Human
 		if (chrParam.hp <= 0 || anim.GetBool("PanicFlg"))
 		{
 			SetRun(false);
+			Stop();
 			return;
 		}
 
@@ -86,7 +87,9 @@ public class SummonSkelton : Human
 		}
 		else
 		{
+			// 間合いに入ったら足を止める
 			SetRun(false);
+			Stop();
 			if (atkKbn == 0)
 			{
 				anim.SetTrigger("Attack1");
@@ -100,6 +103,12 @@ public class SummonSkelton : Human
 	private void SetRun(bool flg)
 	{
 		if (anim.GetBool("Run") != flg) anim.SetBool("Run", flg);
+	}
+
+	private void Stop()
+	{
+		Rigidbody rb = GetComponent<Rigidbody>();
+		rb.velocity = new Vector3(0, rb.velocity.y, 0);
 	}
 
 	// 近い方の生きている主人公・仲間
