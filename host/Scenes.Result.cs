@@ -1,4 +1,8 @@
-// Scene table: ResultScene (to be filled).
+// Scene table: ResultScene. "ResultInit" (ResultInitScript) tallies the run kept in DataManagerScript.getData and
+// CommonManagerScript (escapeFlg, bossFlg, cmpNum), fills the texts it finds by name (GetExp, GetGold, GetSoul), the
+// level gauge "UserResult" (Lv, Name, Exp = green bar, AddExp = yellow bar) and the list "Content" (one
+// Prefabs/Menu/Node/Item per item, weapon and accessory), then sends update_result2.php. "BackButton"
+// (ResultBackScript) leads on once the update is done.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,6 +11,23 @@ public static partial class SceneTable
     static void ResultScene()
     {
         Camera();
-        Canvas();
+        var panel = Canvas();
+        UI("TitleText", panel, "RESULT");
+        UI("GetExp", panel, "");
+        UI("GetGold", panel, "");
+        UI("GetSoul", panel, "");
+
+        var user = UI("UserResult", panel);
+        UI("Lv", user.transform, "");
+        UI("Name", user.transform, "");
+        UI("Exp", user.transform).AddComponent<Image>();
+        UI("AddExp", user.transform).AddComponent<Image>();
+
+        var scroll = UI("ItemScrollView", panel);
+        var viewport = UI("Viewport", scroll.transform);
+        UI("Content", viewport.transform);
+
+        ButtonObj("BackButton", panel, "戻る").AddComponent<ResultBackScript>();
+        Obj("ResultInit").AddComponent<ResultInitScript>();
     }
 }

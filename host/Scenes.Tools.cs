@@ -25,6 +25,7 @@ public static partial class SceneTable
         var root = Obj("MeshCombineTest");
         root.AddComponent<MeshFilter>();
         root.AddComponent<MeshRenderer>();
+        root.AddComponent<MeshCombineTest>();
         var textures = new[] { new Texture2D(32, 32) { name = "tileA" }, new Texture2D(32, 32) { name = "tileB" } };
         for (int g = 0; g < 2; g++)
         {

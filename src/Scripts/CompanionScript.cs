@@ -711,14 +711,14 @@ public class CompanionScript : Human {
 		//パルチザンボーイ：エリミネータ本体のニーラディからの攻撃を受けてダメージ（カメラ揺れ）
 		else if (obj.tag == "RadiShot") {
 			iTween.ShakePosition(cameraObj,iTween.Hash("x",0.3f,"y",0.3f,"time",0.5f));
-			Character chrScript = GameObject.Find ("radi").GetComponent<Character> ();
+			Character chrScript = GameObject.Find ("radi(Clone)").GetComponent<Character> ();
 			int dmg = GetComponent<Character> ().chrParam.SetDamage (chrScript.chrParam, 0.5f);
 			Damage (dmg, Vector3.zero,Vector3.zero, 0, null);
 		}
 		//リサ：エアルブラストを受けてダメージ（カメラ揺れ）
 		else if (obj.tag == "LisaShot") {
 			iTween.ShakePosition(cameraObj,iTween.Hash("x",0.3f,"y",0.3f,"time",0.5f));
-			Character chrScript = GameObject.Find ("lisaBoss").GetComponent<Character> ();
+			Character chrScript = GameObject.Find ("lisaBoss(Clone)").GetComponent<Character> ();
 			int dmg = GetComponent<Character> ().chrParam.SetDamage (chrScript.chrParam, 1f);
 			Damage (dmg, Vector3.zero,Vector3.zero, 0, null);
 			//２割の確率で凍結動作＋エフェクト表示

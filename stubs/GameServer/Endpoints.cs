@@ -585,7 +585,7 @@ namespace GameServerStub
             u.ESCAPE_LAYER = layer;
             if (escaped) u.GOLD = (int)Math.Min(999999999L, (long)u.GOLD + f.Int("userGold"));
             u.SOUL = (int)Math.Min(999999999L, (long)u.SOUL + f.Int("userSoul"));
-            if (escaped && layer >= u.EVENT_LAYER && layer % 5 == 0) u.EVENT_LAYER = layer + 5;
+            // EVENT_LAYER (the floor events seen) moves only with update_event.php, after the event is played
             u.PLAY_TIME = f.Str("playTime", u.PLAY_TIME);
             u.MAX_FLOOR = f.Int("maxFloor", u.MAX_FLOOR); u.DIE_NUM = f.Int("dieNum", u.DIE_NUM); u.MAX_GOLD = f.Int("maxGold", u.MAX_GOLD);
             u.KILL_ENEMY_NUM = f.Int("killEnemyNum", u.KILL_ENEMY_NUM); u.GET_LEGEND = f.Int("getLegend", u.GET_LEGEND);

@@ -15,7 +15,7 @@ namespace GameServerStub
     public class UserRow
     {
         public int SEQ; public string ACCOUNT_CD = ""; public string PASSWORD = ""; public int VERSION = 1; public string NAME = "";
-        public int LV = 1, TARGET_EXP = 10, EXP, SOUL_SEQ, GOLD, SOUL, DONATE_GOLD, STORAGE_NUM = 16, ESCAPE_LAYER, EVENT_LAYER = 5;
+        public int LV = 1, TARGET_EXP = 10, EXP, SOUL_SEQ, GOLD, SOUL, DONATE_GOLD, STORAGE_NUM = 16, ESCAPE_LAYER, EVENT_LAYER = 1;
         public int TIME_LV, DROP_LV, RARE_LV, GOLD_LV, AD_REMOVE, EXPAND_CHEST;
         public string LAST_LOGIN_DATE = "0000-00-00"; public int TOTAL_LOGIN_NUM, BAN_NUM; public string BAN_DATE = ""; public int DELETE_FLG;
         // record columns (coop_account answers them)

@@ -110,10 +110,17 @@ namespace UnityEngine
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
+        // an object made during this frame's Update joins the physics once its scripts have started (next frame), as
+        // Unity runs Start before the first FixedUpdate and its trigger messages
         static IEnumerable<Collider> Live()
         {
-            return Engine.SceneObjects().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed);
+            return Engine.SceneObjects().Where(g => g.activeInHierarchy && !PendingStart(g))
+                .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed)
+                .Where(c => c.attachedRigidbody == null || !PendingStart(c.attachedRigidbody.gameObject));
+        }
+        static bool PendingStart(GameObject g)
+        {
+            return g.components.Any(c => c is MonoBehaviour mb && mb.awoken && !mb.started && !mb.destroyed && mb.isActiveAndEnabled);
         }
 
         internal static void Step(float dt)

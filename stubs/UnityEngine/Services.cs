@@ -185,6 +185,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
+        static string loadedFrom;   // the values belong to this file, even after Engine.DataPath changes
         static string File { get { return Path.Combine(Engine.DataPath, "playerprefs.json"); } }
 
         static Dictionary<string, string> Values
@@ -193,6 +194,7 @@ namespace UnityEngine
             {
                 if (values != null) return values;
                 values = new Dictionary<string, string>();
+                loadedFrom = File;
                 if (System.IO.File.Exists(File))
                     values = JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(File)) ?? values;
                 return values;
@@ -215,8 +217,8 @@ namespace UnityEngine
         public static void Save()
         {
             if (values == null) return;
-            Directory.CreateDirectory(Engine.DataPath);
-            System.IO.File.WriteAllText(File, JsonSerializer.Serialize(values));
+            Directory.CreateDirectory(Path.GetDirectoryName(loadedFrom));
+            System.IO.File.WriteAllText(loadedFrom, JsonSerializer.Serialize(values));
         }
     }
 

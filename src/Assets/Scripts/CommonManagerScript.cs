@@ -760,7 +760,7 @@ public class CommonManagerScript : MonoBehaviour
 		eventMapNo = EVENT_TABLE [idx, 1];
 	}
 
-	// 階層のイベントを見終えた：イベント階層を記録して迷宮へ戻る(閲覧中は街へ)
+	// 階層のイベントを見終えた：イベント階層を記録して街へ戻る(閲覧中は記録せずに街へ)
 	public IEnumerator UpdateEventFloor ()
 	{
 		eventEndFlg = false;
@@ -784,21 +784,9 @@ public class CommonManagerScript : MonoBehaviour
 		}
 		ud.eventLayer++;
 
-		//新しく迷宮に入る
-		bossFlg = false;
-		escapeFlg = false;
-
-		//階層によってBGMを変える
-		if (ud.escapeLayer <= 10) {
-			BGMManagerScript.Instance.PlayDungeon1BGM (3.0f, true);
-		} else if (ud.escapeLayer <= 20) {
-			BGMManagerScript.Instance.PlayDungeon2BGM (3.0f, true);
-		} else if (ud.escapeLayer <= 30) {
-			BGMManagerScript.Instance.PlayDungeon3BGM (3.0f, true);
-		} else {
-			BGMManagerScript.Instance.PlayDungeon4BGM (3.0f, true);
-		}
+		//リザルト(ボス階から脱出)の後のイベントなので街へ戻る(ResultBackScriptのイベントなしの時と同じ)
 		SceneManagerScript.Instance.sceneType = SceneManagerScript.SceneType.back;
-		SceneManager.LoadScene ("BattleScene");
+		BGMManagerScript.Instance.PlayTownBGM (3.0f, false, true);
+		SceneManager.LoadScene ("MainScene");
 	}
 }

@@ -20,7 +20,7 @@ public class EnemyFactory : MonoBehaviour {
 				EndManager endMgr = GameObject.Find("EndManager").gameObject.GetComponent<EndManager>();
 				if (endMgr.endKbn == 0)
 				{
-					GameObject _Enemy = Instantiate(Resources.Load("Prefabs/Monster/" + enemyName[Random.Range(0, enemyName.Length)]) as GameObject);
+					GameObject _Enemy = Resources.Load("Prefabs/Monster/" + enemyName[Random.Range(0, enemyName.Length)]) as GameObject;
 					//敵の発生位置をランダムに設定
 					float m_range = 20f;
 					switch(Random.Range(0, 4)) {

@@ -17,8 +17,8 @@ public class Player : Human
     public bool controlFlg = true;
     //timeleftのインターバル
     private float timeleft = 1f;
-    private GameObject target;
-    private GameObject target2;
+    public GameObject target;
+    public GameObject target2;
     //ロック状態かどうか
     private bool lockFlg;
     //専用のオブジェクト
@@ -653,7 +653,7 @@ public class Player : Human
                 atkFlg = false;
             }
 
-            GameObject temp = serchTag(this.gameObject, "EnemyParent");
+            GameObject temp = targetObj = serchTag(this.gameObject, "EnemyParent");
             if (temp == null)
             {
                 lockFlg = false;
@@ -806,13 +806,13 @@ public class Player : Human
         else if (obj.tag == "RadiShot")
         {
             iTween.ShakePosition(cameraObj, iTween.Hash("x", 0.3f, "y", 0.3f, "time", 0.5f));
-            int dmg = (int)GetComponent<Character>().chrParam.SetDamage(GameObject.Find("radi").GetComponent<Character>().chrParam, 1.5f);
+            int dmg = (int)GetComponent<Character>().chrParam.SetDamage(GameObject.Find("radi(Clone)").GetComponent<Character>().chrParam, 1.5f);
             Damage(dmg, Vector3.zero, Vector3.zero, 0, null);
         }
         else if (obj.tag == "LisaShot")
         {
             iTween.ShakePosition(cameraObj, iTween.Hash("x", 0.3f, "y", 0.3f, "time", 0.5f));
-            int dmg = (int)GetComponent<Character>().chrParam.SetDamage(GameObject.Find("lisaBoss").GetComponent<Character>().chrParam, 1.5f);
+            int dmg = (int)GetComponent<Character>().chrParam.SetDamage(GameObject.Find("lisaBoss(Clone)").GetComponent<Character>().chrParam, 1.5f);
             Damage(dmg, Vector3.zero, Vector3.zero, 0, null);
             if(Random.Range(0, 10) < 2)
             {

@@ -1,0 +1,110 @@
+// J23 (sound: BGMManagerScript and the mixer) and J24 (the stand-alone scripts: ToolScene and the effect prefabs).
+using System.IO;
+using System.Linq;
+using GameServerStub;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SoundAndToolTests
+{
+    // J23: LoadScene starts the music of the scene it sends the player to (the opening event and the tutorial floor for a
+    // new game, the dungeon of the saved depth on a restart), the battle's stop button pauses and resumes it, and the saved
+    // volume options reach the mixer.
+    [Fact]
+    public void MusicFollowsTheScenesAndTheVolumeOptions()
+    {
+        var dir = TestGame.Start();
+        TestGame.Tap(600, 300);
+        Assert.True(TestGame.RunUntil(() => TestGame.Find("NewGameButton") != null, 5f));
+        TestGame.Click("NewGameButton");
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 60f));
+        var bgm = GameObject.Find("BGMManager").GetComponent<AudioSource>();
+        Assert.Equal("event2", bgm.clip.name);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("TutorialScene"), 5f));   // event 1 has no script
+        Assert.Equal("dungeon1", bgm.clip.name);
+        Assert.Equal(0f, bgm.time);
+        Assert.True(TestGame.RunUntil(() => bgm.time > 0f, 4f));     // after its 3 s delay
+
+        // a restart inside the dungeon's 25th floor, with the music at a quarter
+        SaveManagerScript.Save("PrepareData", new PrepareScript.PrepareData { firstPlayKbn = 0 });
+        SaveManagerScript.Save("GetData", new GetData { saveKbn = 1, layer = 25, hp = 100, sp = 50 });
+        SaveManagerScript.Save("OptionData", new OptionData { bgm = 0.25f, se = 1f });
+        PlayerPrefs.Save();
+        TestGame.Start(dir);
+        TestGame.Tap(600, 300);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("BattleScene"), 60f));
+        bgm = GameObject.Find("BGMManager").GetComponent<AudioSource>();
+        Assert.Equal("dungeon3", bgm.clip.name);
+        Assert.True(TestGame.RunUntil(() => bgm.time > 0f, 4f));
+        var mixer = LoadObjScript.Instance.audiomixer;
+        Assert.True(mixer.GetFloat("BGMVolume", out float volume));
+        Assert.Equal(-12.04f, volume, 2);
+        Assert.True(mixer.GetFloat("SEVolume", out volume));
+        Assert.Equal(0f, volume, 2);
+
+        // pause and resume
+        TestGame.Click("StopBattleButton");
+        float paused = bgm.time;
+        Engine.Run(0.5f);
+        Assert.False(bgm.isPlaying);
+        Assert.Equal(paused, bgm.time);
+        TestGame.Click("StopBattleButton");
+        Assert.True(bgm.isPlaying);
+        Assert.True(bgm.time > paused);
+
+        // the option box saves a new volume: the mixer follows at once
+        CommonManagerScript.Instance.optData.bgm = 0f;
+        CommonManagerScript.Instance.SaveOption();
+        Assert.True(mixer.GetFloat("BGMVolume", out volume));
+        Assert.Equal(-80f, volume, 2);
+    }
+
+    // J24: the tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
+    // tiles and fade their texts; the effect prefabs spin, face the camera, flap and end on their own.
+    [Fact]
+    public void StandAloneScriptsDoWhatTheirCodeSays()
+    {
+        var dir = TestGame.Start();
+        GameServerHost.Edit(s => s.Accounts.Add(new Account { User = new UserRow { SEQ = s.NextSeq(), ACCOUNT_CD = "tool01", NAME = "ツール", LV = 7 } }));
+        SceneManager.LoadScene("ToolScene");
+        Assert.True(TestGame.RunUntil(() => Debug.Logged.Any(l => l.Contains("コード:tool01 名前:ツール 値:7"))
+                                           && File.Exists(Path.Combine(dir, "test.txt")), 5f));
+        Assert.Contains(Debug.Logged, l => l.Contains("download OK"));
+        Assert.Equal("download OK", File.ReadAllText(Path.Combine(dir, "test.txt")).Trim().Split(": ").Last().TrimEnd('.'));
+
+        Assert.Equal(400, Object.FindObjectsOfType<Transform>().Count(t => t.name == "wall7(Clone)"));
+        Assert.Equal(400, Object.FindObjectsOfType<Transform>().Count(t => t.name == "floor6(Clone)"));
+
+        var combined = GameObject.Find("MeshCombineTest");
+        Assert.Equal(6 * 4, combined.GetComponent<MeshFilter>().mesh.vertexCount);
+        Assert.Null(TestGame.Find("Tiles1"));
+
+        var fadeIn = TestGame.Find("FadeInText").GetComponent<Text>();
+        var fadeOut = TestGame.Find("FadeOutText").GetComponent<Text>();
+        Engine.Run(1f);
+        Assert.InRange(fadeIn.color.a, 0.4f, 0.6f);
+        Assert.InRange(fadeOut.color.a, 0.1f, 0.4f);
+
+        // effects, made as their callers make them
+        GameObject Make(string path) { return (GameObject)Object.Instantiate(Resources.Load(path)); }
+        var death = Make("Prefabs/Effect/DeathEffect");
+        var buff = Make("Prefabs/Effect/YellowBuff");
+        var slash = Make("Prefabs/Effect/SlashEffect");
+        var spear = Make("Prefabs/Effect/SpearEffect");
+        var screw = Make("Prefabs/Effect/ScrewEffect");
+        var portal = Make("Prefabs/Effect/Portal");
+        portal.transform.position = new Vector3(5, 0, 5);
+        var wing = Make("Prefabs/Effect/MaouWing");
+        Engine.Run(0.2f);
+        Assert.True(spear.transform.eulerAngles.z > 200f);                     // -15 degrees a frame
+        Assert.InRange(screw.transform.eulerAngles.z, 50f, 100f);                // +10 degrees a frame
+        Assert.True(Vector3.Angle(portal.transform.forward, Camera.main.transform.position - portal.transform.position) < 1f);
+        Assert.NotEqual(0f, wing.transform.Find("L1").localEulerAngles.y);
+        Assert.NotEqual(0f, wing.transform.Find("R1").localEulerAngles.y);
+        Assert.True(death && buff && slash);
+        Assert.True(TestGame.RunUntil(() => !death && !buff && !slash, 3f));   // particles / animation over
+        Assert.True(spear && screw && portal && wing);                          // looping ones stay
+    }
+}
