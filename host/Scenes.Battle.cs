@@ -6,12 +6,12 @@ using UnityEngine.UI;
 public static partial class SceneTable
 {
     // Where things stand on a floor (x, z). The hero starts in the middle; EnemyFactory spawns on the square 20 away;
-    // the gates stand apart so that a walk touches only one.
+    // the gates stand apart so that a walk touches only one; a barrel stands just before the hero.
     public static readonly Vector3 FloorStart = Vector3.zero;
     public static readonly Vector3 FloorNextGate = new Vector3(0f, 0f, 15f);
     public static readonly Vector3 FloorEscapeGate = new Vector3(0f, 0f, -15f);
     public static readonly Vector3 FloorBossGate = new Vector3(15f, 0f, 0f);
-    public static readonly Vector3 FloorBarrel = new Vector3(-4f, 0f, 0f);
+    public static readonly Vector3 FloorBarrel = new Vector3(0f, 0f, 3f);
     public static readonly Vector3 FloorTrap = new Vector3(-10f, 0f, -10f);
     // the boss floor: EntranceObjScript puts walls behind the entrance (z -40.8) and the boss at (-26.4, 0, 0)
     public static readonly Vector3 BossStart = new Vector3(-24f, 0f, -45f);
@@ -143,8 +143,8 @@ public static partial class SceneTable
     static Player Hero(Vector3 start)
     {
         var player = Obj("Player", start, "PlayerParent");
-        player.AddComponent<Rigidbody>();
-        player.AddComponent<CapsuleCollider>();
+        player.AddComponent<Rigidbody>().drag = 8f;
+        player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
         player.AddComponent<Animator>().controllerName = "SwdAnim";
         var model = Obj("Model", player.transform, "Model");
         Obj("Character", model.transform, "Character");
@@ -170,6 +170,7 @@ public static partial class SceneTable
         var gate = Obj(name, position);
         Trigger(gate, 1.5f);
         gate.AddComponent<GateScript>().clearKbn = clearKbn;
+        Obj("Portal", gate.transform).AddComponent<RotatePortalScript>();   // the gate's portal faces the camera
         return gate;
     }
 

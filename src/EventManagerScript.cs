@@ -214,8 +214,15 @@ public class EventManagerScript : MonoBehaviour {
 			}
 			break;
 		case 78:
+			ToTown ();
+			break;
+		//初回プレイの続き（ResultBackScriptの firstPlayKbn 8 → 79、LoadObjScriptの 9 → 80）：次の段階を保存して街へ
 		case 79:
+			SavePrepare (9);
+			ToTown ();
+			break;
 		case 80:
+			SavePrepare (0);
 			ToTown ();
 			break;
 		default:

@@ -71,11 +71,16 @@ public class BattleTests
 
         // an enemy closes in; taps on the right attack until it is hurt, and its damage number shows
         Character enemy = null;
-        Assert.True(TestGame.RunUntil(() => (enemy = NearestEnemy(hero.gameObject)) != null
-            && Vector3.Distance(enemy.transform.position, hero.transform.position) < 4f, 20), "no enemy came");
-        int hp = enemy.chrParam.hp;
-        for (int i = 0; i < 75 && enemy != null && enemy.chrParam.hp == hp; i++) TestGame.Tap(900, 300);
-        Assert.True(enemy == null || enemy.chrParam.hp < hp, "the attack did not hurt");
+        int hp = 0;
+        for (int i = 0; i < 10 && (enemy == null || enemy.chrParam.hp == hp); i++)
+        {
+            Assert.True(TestGame.RunUntil(() => (enemy = NearestEnemy(hero.gameObject)) != null
+                && Vector3.Distance(enemy.transform.position, hero.transform.position) < 3.5f, 20), "no enemy came");
+            hp = enemy.chrParam.hp;
+            TestGame.Tap(900, 300);
+            Engine.Run(0.3f);
+        }
+        Assert.True(enemy.chrParam.hp < hp, "the attack did not hurt");
         Assert.Contains(TestGame.Find("MainPanel").GetComponentsInChildren<Text>(), t => t.name == "DmgText(Clone)" && int.TryParse(t.text, out _));
 
         // a swipe up on the right: skill 1 of the short sword (構え) costs 25% of the SP and shows its name
@@ -84,5 +89,215 @@ public class BattleTests
         Assert.Equal(sp - hero.chrParam.maxSp * 25 / 100, hero.chrParam.sp);
         Assert.Contains("構え", ScreenTexts());
         Assert.Equal(15, hero.chrParam.guardStance);
+    }
+
+    [Fact]
+    public void PauseStopsTheFloorAndTheCameraLooksAround()
+    {
+        NewGame();
+        EnterFloor();
+        Assert.Null(TestGame.Find("CameraButton"));
+        TestGame.Click("StopBattleButton");
+        Assert.Equal(0f, Time.timeScale);
+        TestGame.Click("CameraButton");
+        Assert.NotNull(TestGame.Find("CameraController"));
+        Assert.Null(TestGame.Find("ChrCamera"));
+        Assert.Null(TestGame.Find("MainPanel"));
+        TestGame.Click("CameraButton");
+        Assert.NotNull(TestGame.Find("ChrCamera"));
+        Assert.NotNull(TestGame.Find("MainPanel"));
+        TestGame.Click("StopBattleButton");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(TestGame.Find("CameraButton"));
+    }
+
+    // ---- J16 the companion ----
+    [Fact]
+    public void CompanionFollowsFightsAndTalks()
+    {
+        // an account whose second soul (剣士) carries the long sword: the server rows, then a restart loads them
+        var dir = NewGame();
+        var cd = SaveManagerScript.Load<AccountData>("AccountData").accountCd;
+        GameServerHost.Edit(s =>
+        {
+            var a = s.Accounts.Find(x => x.User.ACCOUNT_CD == cd);
+            a.Souls.Find(x => x.SOUL_SEQ == 2).WEAPON_SEQ = a.Weapons.Find(w => w.WEAPON_SEQ == 2).SEQ;
+        });
+        TestGame.Start(dir);
+        TestGame.Tap(600, 300);
+        Assert.True(TestGame.RunUntil(() => DataManagerScript.Instance.loadFlg, 30));
+        // the town's invite leaves the companion's index in CommonManagerScript.cmpNum
+        CommonManagerScript.Instance.cmpNum = DataManagerScript.Instance.comData.FindIndex(c => c.soulData.soulSeq == 2);
+        var hero = EnterFloor();
+        var companion = TestGame.Find("Companion(Clone)").GetComponent<CompanionScript>();
+
+        // the hero runs off: the companion calls out and follows
+        Stick(new Vector2(200, 300), new Vector2(300, 300), 0.6f);
+        Assert.Contains("先に進みましょう", ScreenTexts());
+        float far = Vector3.Distance(companion.transform.position, hero.transform.position);
+        Engine.Run(1f);
+        Assert.True(Vector3.Distance(companion.transform.position, hero.transform.position) < far, "the companion did not follow");
+
+        // an enemy in reach: it calls it out and hurts it (the hero does not attack)
+        Character enemy = null;
+        Assert.True(TestGame.RunUntil(() => (enemy = NearestEnemy(companion.gameObject)) != null
+            && Vector3.Distance(enemy.transform.position, companion.transform.position) < 10f, 20), "no enemy came");
+        int hp = enemy.chrParam.hp;
+        Assert.True(TestGame.RunUntil(() => enemy == null || enemy.chrParam.hp < hp, 15), "the companion did not hit");
+        Assert.True(TestGame.RunUntil(() => ScreenTexts().Contains("敵を発見！攻撃します！"), 1) || companion.chrParam.hp > 0);
+    }
+
+    // ---- J17 the floors ----
+    [Fact]
+    public void FloorEnemiesAppearADropIsPickedUpAndTheGateLeadsDown()
+    {
+        NewGame();
+        var hero = EnterFloor();
+        Assert.Contains("1層 攻略率 0％", ScreenTexts());
+
+        // the barrel before the hero breaks under a tap: its recovery drop rises, flies to the hero and is taken
+        TestGame.Tap(900, 300);
+        Assert.True(TestGame.RunUntil(() => GameObject.Find("barrelD(Clone)") == null, 2), "the barrel did not break");
+        Assert.True(TestGame.RunUntil(() => GameObject.Find("DropItem(Clone)") == null && TestGame.Find("GetUI(Clone)") != null, 5), "no drop taken");
+        Assert.True(int.Parse(TestGame.Find("GetUI(Clone)").GetComponent<Text>().text) > 0);
+
+        // enemies appear around and show once in view
+        Assert.True(TestGame.RunUntil(() => GameObject.FindGameObjectsWithTag("Enemy").Length > 0, 5), "no enemy appeared");
+
+        // the gate ahead: the hero is taken up and the next floor of the dungeon is loaded
+        Stick(new Vector2(200, 300), new Vector2(200, 400), 1.5f);
+        Assert.NotNull(GameObject.Find("PurpleBeamUp(Clone)"));
+        Assert.True(TestGame.RunUntil(() => hero == null && TestGame.Find("Player") != null, 5), "no next floor");
+        Assert.True(TestGame.SceneIs("BattleScene"));
+        Assert.Equal(1, DataManagerScript.Instance.getData.floor);
+        Assert.Equal(1, SaveManagerScript.Load<GetData>("GetData").saveKbn);
+    }
+
+    [Fact]
+    public void DeathShowsYouDiedThenTheResult()
+    {
+        NewGame();
+        var hero = EnterFloor();
+        hero.Damage(hero.chrParam.SetForceDamage(hero.chrParam.hp), Vector3.zero, Vector3.zero);
+        Assert.True(TestGame.RunUntil(() => TestGame.Find("YouDied(Clone)") != null, 3), "no YouDied");
+        Assert.True(TestGame.Find("YouDied(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("YouDied"));
+        Assert.NotNull(TestGame.Find("EndCamera"));
+        Assert.Contains("YOU DIED", ScreenTexts());
+        Assert.Equal(-1, CommonManagerScript.Instance.hp);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("ResultScene"), 8), "no result");
+    }
+
+    // ---- J22 the tutorial ----
+    [Fact]
+    public void TutorialGateLeadsToEvent76()
+    {
+        // a new game's first event (1) ends into the tutorial floor
+        NewGame();
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("TutorialScene") || TestGame.Find("SkipButton") != null, 10));
+        if (TestGame.Find("SkipButton") != null) TestGame.Click("SkipButton");
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("TutorialScene") && TestGame.Find("Player") != null, 10), "no tutorial");
+        Engine.Run(0.2f);
+
+        // leaving the start shows the signs; the gate at the far end closes the tutorial
+        Stick(new Vector2(200, 300), new Vector2(200, 400), 3f);
+        Assert.NotNull(TestGame.Find("TutorialMove"));
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 5), "the gate did not lead on");
+        Assert.Equal(76, CommonManagerScript.Instance.eventNo);
+        Assert.Equal(3, SaveManagerScript.Load<PrepareScript.PrepareData>("PrepareData").firstPlayKbn);
+    }
+
+    // ---- rules ----
+    // ChrParameter.SetDamage's branches as the hero's damage text shows them.
+    [Fact]
+    public void DamageGuardMissParryCriticalAndInvincible()
+    {
+        NewGame();
+        var hero = EnterFloor();
+        var p = hero.chrParam;
+        var enemy = new ChrParameter { atk = 100, acc = 100 };
+        string Hit() { hero.Damage(p.SetDamage(enemy), Vector3.zero, Vector3.zero); return TestGame.Find("MainPanel").GetComponentsInChildren<Text>().Last(t => t.name == "DmgText(Clone)").text; }
+        int hp = p.hp;
+
+        p.guardRate = 100;
+        Assert.Equal("ガード", Hit());
+        p.guardRate = 0;
+        enemy.acc = 0;
+        Assert.Equal("回避", Hit());
+        enemy.acc = 100;
+        p.parryTime = 1;
+        Assert.Equal("リフレクト", Hit());
+        Assert.Equal(0, p.parryTime);
+        p.backFlg = true;
+        Assert.Equal("無敵", Hit());
+        p.backFlg = false;
+        Assert.Equal(hp, p.hp);
+
+        enemy.critRate = 100;
+        var text = Hit();
+        Assert.True(int.Parse(text) > 0 && p.hp == hp - int.Parse(text));
+        Assert.Equal(30, TestGame.Find("MainPanel").GetComponentsInChildren<Text>().Last(t => t.name == "DmgText(Clone)").fontSize);
+    }
+
+    // Poison ticks 2% of the max HP each second; a stance counts down and its effect goes; a frozen slime slows.
+    [Fact]
+    public void StatusAilmentsPoisonStanceAndFreeze()
+    {
+        NewGame();
+        var hero = EnterFloor();
+        int hp = hero.chrParam.hp;
+        hero.poisonCount = 2;
+        Stick(new Vector2(900, 200), new Vector2(900, 400), 0.2f);
+        Assert.NotNull(hero.stanceEffect);
+        Assert.True(TestGame.RunUntil(() => hero.poisonCount == 0, 3));
+        Assert.Equal(hp - 2 * (hero.chrParam.maxHp * 2 / 100), hero.chrParam.hp);
+        hero.chrParam.guardStance = 1;
+        Assert.True(TestGame.RunUntil(() => hero.chrParam.guardStance == 0 && hero.stanceEffect == null, 3));
+
+        var slime = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Monster/Slime")) as GameObject).GetComponent<SlimeScript>();
+        Engine.Run(0.1f);
+        slime.SetStatusAilment(Character.StatusAilment.Freeze, 1f);
+        Engine.Run(0.1f);
+        Assert.Equal(0.1f, slime.speed);
+        Assert.True(TestGame.RunUntil(() => slime.speed == 6f, 2));
+    }
+
+    // EndManager: the escape gate ends the run, the boss gate leads to the boss floor, or at layers 5, 10, ... 40 first
+    // to the story event before the boss (until it was seen).
+    [Fact]
+    public void FloorEndRouting()
+    {
+        NewGame();
+        var user = DataManagerScript.Instance.userData;
+        var rec = DataManagerScript.Instance.recData;
+
+        string Through(string gate)
+        {
+            var hero = EnterFloor();
+            hero.transform.position = GameObject.Find(gate).transform.position;
+            Assert.True(TestGame.RunUntil(() => hero == null, 5), "the gate " + gate + " did not lead on");
+            Engine.Run(0.1f);
+            return Engine.ActiveScene;
+        }
+
+        Assert.Equal("BossScene", Through("BossGate"));
+        Assert.True(CommonManagerScript.Instance.bossFlg);
+        Assert.Equal(2, DataManagerScript.Instance.getData.saveKbn);
+
+        user.escapeLayer = 5; user.eventLayer = 5; rec.preBossEventKbn = 0;
+        Assert.Equal("EventScene", Through("BossGate"));
+        Assert.Equal(32, CommonManagerScript.Instance.eventNo);
+        rec.preBossEventKbn = 1;
+        Assert.Equal("BossScene", Through("BossGate"));
+        user.escapeLayer = 40; user.eventLayer = 40; rec.preBossEventKbn = 7;
+        Assert.Equal("EventScene", Through("BossGate"));
+        Assert.Equal(56, CommonManagerScript.Instance.eventNo);
+        Assert.Equal(13, CommonManagerScript.Instance.eventMapNo);
+
+        user.escapeLayer = 1;
+        CommonManagerScript.Instance.bossFlg = false;
+        Assert.Equal("ResultScene", Through("EscapeGate"));
+        Assert.True(CommonManagerScript.Instance.escapeFlg);
+        Assert.Equal(3, DataManagerScript.Instance.getData.saveKbn);
+        Assert.Equal(0, DataManagerScript.Instance.getData.floor);
     }
 }

@@ -44,6 +44,10 @@ public class SoundAndToolTests
         Assert.True(mixer.GetFloat("SEVolume", out volume));
         Assert.Equal(0f, volume, 2);
 
+        // the gates' portals turn to the camera (J24)
+        var portal = TestGame.Find("NextFloorGate").transform.Find("Portal");
+        Assert.True(Vector3.Angle(portal.forward, Camera.main.transform.position - portal.position) < 1f);
+
         // pause and resume
         TestGame.Click("StopBattleButton");
         float paused = bgm.time;
@@ -59,6 +63,20 @@ public class SoundAndToolTests
         CommonManagerScript.Instance.SaveOption();
         Assert.True(mixer.GetFloat("BGMVolume", out volume));
         Assert.Equal(-80f, volume, 2);
+
+        // back in town on the next start: the town's music, and its marker spins (J24)
+        SaveManagerScript.Save("GetData", new GetData { saveKbn = 0 });
+        PlayerPrefs.Save();
+        TestGame.Start(dir);
+        TestGame.Tap(600, 300);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("MainScene"), 60f));
+        Assert.Equal("town", GameObject.Find("BGMManager").GetComponent<AudioSource>().clip.name);
+        GameObject.Find("Player").transform.position = SceneTable.TownCloset + new Vector3(0f, 0f, -4f);
+        Engine.Run(0.1f);
+        var marker = TestGame.Find("Marker").transform;                 // shown over the closet in reach
+        float angle = marker.eulerAngles.y;
+        Engine.Run(0.2f);
+        Assert.NotEqual(angle, marker.eulerAngles.y);
     }
 
     // J24: the tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
@@ -94,17 +112,14 @@ public class SoundAndToolTests
         var slash = Make("Prefabs/Effect/SlashEffect");
         var spear = Make("Prefabs/Effect/SpearEffect");
         var screw = Make("Prefabs/Effect/ScrewEffect");
-        var portal = Make("Prefabs/Effect/Portal");
-        portal.transform.position = new Vector3(5, 0, 5);
         var wing = Make("Prefabs/Effect/MaouWing");
         Engine.Run(0.2f);
         Assert.True(spear.transform.eulerAngles.z > 200f);                     // -15 degrees a frame
         Assert.InRange(screw.transform.eulerAngles.z, 50f, 100f);                // +10 degrees a frame
-        Assert.True(Vector3.Angle(portal.transform.forward, Camera.main.transform.position - portal.transform.position) < 1f);
         Assert.NotEqual(0f, wing.transform.Find("L1").localEulerAngles.y);
         Assert.NotEqual(0f, wing.transform.Find("R1").localEulerAngles.y);
         Assert.True(death && buff && slash);
         Assert.True(TestGame.RunUntil(() => !death && !buff && !slash, 3f));   // particles / animation over
-        Assert.True(spear && screw && portal && wing);                          // looping ones stay
+        Assert.True(spear && screw && wing);                          // looping ones stay
     }
 }

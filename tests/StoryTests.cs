@@ -34,7 +34,7 @@ public class StoryTests
         Assert.True(TapUntil(() => CommonManagerScript.Instance.eventNo == 10, 60));
         Engine.Run(0.5f);
         Assert.True(TestGame.SceneIs("EventScene"));
-        Assert.NotNull(TestGame.Find("Event0010") ?? GameObject.FindObjectOfType<Event0010>()?.gameObject);
+        Assert.NotNull(GameObject.Find("EventManager").GetComponent<Event0010>());
 
         // a pre-boss event from the game: a saved boss floor 5 (getData.saveKbn 2) restarts into event 32;
         // SkipButton ends it as its code does: preBossEventKbn 1 saved, the boss fight

@@ -33,6 +33,7 @@ namespace UnityEngine
             objects.Clear(); destroyQueue.Clear(); deferred.Clear();
             pendingScene = null; ActiveScene = ""; QuitRequested = false; OpenedUrls.Clear(); building = 0;
             Time.ResetClock();
+            Random.InitState(12345);
             Input.Clear();
             PlayerPrefs.Reload();
             Resources.ClearCache();
