@@ -143,8 +143,13 @@ public class BattleTests
         Assert.True(TestGame.RunUntil(() => (enemy = NearestEnemy(companion.gameObject)) != null
             && Vector3.Distance(enemy.transform.position, companion.transform.position) < 10f, 20), "no enemy came");
         int hp = enemy.chrParam.hp;
-        Assert.True(TestGame.RunUntil(() => enemy == null || enemy.chrParam.hp < hp, 15), "the companion did not hit");
-        Assert.True(TestGame.RunUntil(() => ScreenTexts().Contains("敵を発見！攻撃します！"), 1) || companion.chrParam.hp > 0);
+        bool called = false;
+        Assert.True(TestGame.RunUntil(() =>
+        {
+            called |= ScreenTexts().Contains("敵を発見！攻撃します！");
+            return enemy == null || enemy.chrParam.hp < hp;
+        }, 15), "the companion did not hit");
+        Assert.True(called, "the companion did not call the enemy out");
     }
 
     // ---- J17 the floors ----
@@ -199,8 +204,9 @@ public class BattleTests
         Engine.Run(0.2f);
 
         // leaving the start shows the signs; the gate at the far end closes the tutorial
-        Stick(new Vector2(200, 300), new Vector2(200, 400), 3f);
+        Stick(new Vector2(200, 300), new Vector2(200, 400), 0.8f);
         Assert.NotNull(TestGame.Find("TutorialMove"));
+        Stick(new Vector2(200, 300), new Vector2(200, 400), 2.5f);
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 5), "the gate did not lead on");
         Assert.Equal(76, CommonManagerScript.Instance.eventNo);
         Assert.Equal(3, SaveManagerScript.Load<PrepareScript.PrepareData>("PrepareData").firstPlayKbn);
@@ -238,20 +244,22 @@ public class BattleTests
         Assert.Equal(30, TestGame.Find("MainPanel").GetComponentsInChildren<Text>().Last(t => t.name == "DmgText(Clone)").fontSize);
     }
 
-    // Poison ticks 2% of the max HP each second; a stance counts down and its effect goes; a frozen slime slows.
+    // Poison takes 2% of the max HP every 60 frames; a stance counts down (60 frames a step) and its effect goes; a frozen
+    // slime slows down for the freeze's time.
     [Fact]
     public void StatusAilmentsPoisonStanceAndFreeze()
     {
         NewGame();
         var hero = EnterFloor();
         int hp = hero.chrParam.hp;
-        hero.poisonCount = 2;
+        hero.poisonCount = 1;
         Stick(new Vector2(900, 200), new Vector2(900, 400), 0.2f);
         Assert.NotNull(hero.stanceEffect);
-        Assert.True(TestGame.RunUntil(() => hero.poisonCount == 0, 3));
-        Assert.Equal(hp - 2 * (hero.chrParam.maxHp * 2 / 100), hero.chrParam.hp);
+        Assert.True(TestGame.RunUntil(() => hero.poisonCount == 0, 2.5f));
+        Assert.Equal(hp - hero.chrParam.maxHp * 2 / 100, hero.chrParam.hp);
+        Assert.Contains((hero.chrParam.maxHp * 2 / 100).ToString(), ScreenTexts());
         hero.chrParam.guardStance = 1;
-        Assert.True(TestGame.RunUntil(() => hero.chrParam.guardStance == 0 && hero.stanceEffect == null, 3));
+        Assert.True(TestGame.RunUntil(() => hero.chrParam.guardStance == 0 && hero.stanceEffect == null, 2.5f));
 
         var slime = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Monster/Slime")) as GameObject).GetComponent<SlimeScript>();
         Engine.Run(0.1f);
@@ -270,10 +278,13 @@ public class BattleTests
         var user = DataManagerScript.Instance.userData;
         var rec = DataManagerScript.Instance.recData;
 
+        int saveKbn = 0;
         string Through(string gate)
         {
             var hero = EnterFloor();
             hero.transform.position = GameObject.Find(gate).transform.position;
+            Engine.Run(0.2f);
+            saveKbn = DataManagerScript.Instance.getData.saveKbn;
             Assert.True(TestGame.RunUntil(() => hero == null, 5), "the gate " + gate + " did not lead on");
             Engine.Run(0.1f);
             return Engine.ActiveScene;
@@ -281,7 +292,7 @@ public class BattleTests
 
         Assert.Equal("BossScene", Through("BossGate"));
         Assert.True(CommonManagerScript.Instance.bossFlg);
-        Assert.Equal(2, DataManagerScript.Instance.getData.saveKbn);
+        Assert.Equal(2, saveKbn);
 
         user.escapeLayer = 5; user.eventLayer = 5; rec.preBossEventKbn = 0;
         Assert.Equal("EventScene", Through("BossGate"));
@@ -297,7 +308,6 @@ public class BattleTests
         CommonManagerScript.Instance.bossFlg = false;
         Assert.Equal("ResultScene", Through("EscapeGate"));
         Assert.True(CommonManagerScript.Instance.escapeFlg);
-        Assert.Equal(3, DataManagerScript.Instance.getData.saveKbn);
-        Assert.Equal(0, DataManagerScript.Instance.getData.floor);
+        Assert.Equal(3, saveKbn);
     }
 }

@@ -23,10 +23,11 @@ public class EnemyScratch
         Assert.True(TestGame.RunUntil(() => TestGame.Find("NewGameButton") != null, 10));
         TestGame.Click("NewGameButton");
         Assert.True(TestGame.RunUntil(() => DataManagerScript.Instance.loadFlg, 30));
-        DataManagerScript.Instance.userData.escapeLayer = 3;
+        DataManagerScript.Instance.userData.escapeLayer = 40;
         CommonManagerScript.Instance.bossFlg = boss;
         SceneManager.LoadScene(boss ? "BossScene" : "BattleScene");
         Engine.Run(0.5f);
+        if (System.Environment.GetEnvironmentVariable("NOFACT") != null) Object.FindObjectOfType<EnemyFactory>().enabled = false;
         var hero = GameObject.Find("Player").GetComponent<Character>();
         hero.chrParam.hp = hero.chrParam.maxHp = 100000;
         var go = Object.Instantiate(Resources.Load("Prefabs/Monster/" + name) as GameObject);
@@ -42,7 +43,7 @@ public class EnemyScratch
             string st = go ? anim.GetCurrentAnimatorStateInfo(0).IsName("Idle") ? "Idle" : Cur(anim) : "gone";
             string line = st + (go ? " pos " + go.transform.position.ToString() : "");
             if (hero.chrParam.hp != hp || st != last || i % 30 == 0)
-                o.WriteLine($"t={i / 30f:F2} hp={hero.chrParam.hp} hero={hero.transform.position} {line} objs={string.Join(",", Engine.SceneObjects().Where(g => g.transform.parent == null && g.name.Contains("Clone")).Select(g => g.name + (g.activeSelf ? "" : "-")).Distinct())}");
+                o.WriteLine($"t={i / 30f:F2} hp={hero.chrParam.hp} hero={hero.transform.position} {line} objs={string.Join(",", Object.FindObjectsOfType<Transform>().Select(t=>t.gameObject).Where(g => g.transform.parent == null && g.name.Contains("Clone")).Select(g => g.name + (g.activeSelf ? "" : "-")).Distinct())}");
             last = st; hp = hero.chrParam.hp;
         }
     }

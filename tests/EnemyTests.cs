@@ -83,10 +83,15 @@ public class EnemyTests
         Assert.True(TestGame.RunUntil(() => TestGame.Find("NewGameButton") != null, 10));
         TestGame.Click("NewGameButton");
         Assert.True(TestGame.RunUntil(() => DataManagerScript.Instance.loadFlg, 30), "the game did not load");
-        DataManagerScript.Instance.userData.escapeLayer = 3;
+        // the deepest floor: every field enemy's master row is in range there (a row's stats shrink below its first
+        // floor, to nothing for the deep ones)
+        DataManagerScript.Instance.userData.escapeLayer = 40;
         CommonManagerScript.Instance.bossFlg = bossFloor;
         SceneManager.LoadScene(bossFloor ? "BossScene" : "BattleScene");
         Engine.Run(0.5f);
+        // the floor's own spawner stays out of the way: only the enemy under test fights the hero
+        var factory = Object.FindObjectOfType<EnemyFactory>();
+        if (factory) factory.enabled = false;
         var hero = GameObject.Find("Player").GetComponent<Character>();
         hero.chrParam.hp = hero.chrParam.maxHp = 100000;
         return hero;

@@ -80,7 +80,8 @@ public class SoundAndToolTests
     }
 
     // J24: the tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
-    // tiles and fade their texts; the effect prefabs spin, face the camera, flap and end on their own.
+    // tiles and fade their texts; the effect prefabs spin, flap and end on their own. (The gates' portal and the town
+    // marker are checked on the way, in the music test.)
     [Fact]
     public void StandAloneScriptsDoWhatTheirCodeSays()
     {
