@@ -138,7 +138,8 @@ public static partial class SceneTable
         return panel;
     }
 
-    // The hero: Player on "Player" (model placeholder replaced at Start), the enemy activator (the view's range shows
+    // The hero: Player on "Player" (model placeholder under "ModelObject", replaced at Start; enemy shots aim at it), the
+    // body a standing capsule (the drops fly to 2 above the feet), the enemy activator (the view's range shows
     // enemies) and EnemySearch with the hero's two target markers.
     static Player Hero(Vector3 start)
     {
@@ -146,7 +147,7 @@ public static partial class SceneTable
         player.AddComponent<Rigidbody>().drag = 8f;
         player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
         player.AddComponent<Animator>().controllerName = "SwdAnim";
-        var model = Obj("Model", player.transform, "Model");
+        var model = Obj("ModelObject", player.transform, "Model");
         Obj("Character", model.transform, "Character");
         Obj("BlobShadowProjector", player.transform);
         var target = Obj("Target", player.transform);

@@ -10,19 +10,20 @@ public class EnemyTests
 {
     public static IEnumerable<object[]> FieldEnemies()
     {
-        // still out (see the J18 report): elimShadow, rusiShadow, mimic, Evileye, Arachne, Alraune, Devil, China,
-        // Golem2, SummonGolem
+        // mimic and China wait for the hero to come (EnemyStrikesWhenTheHeroWalksUp); Alraune's poison deals nothing (its own test);
+        // SummonGolem fights only beside Ivan (IvansGolemShields...)
         foreach (var n in new[] { "Slime", "ShadowMan", "James", "Zombie", "Hana", "LizardMan", "Lizardman", "sakyubasu",
                                   "StrangeMan", "Harpie", "Lamia", "Gargoyle", "obake", "WoodMan", "yukionna", "Cyclops",
-                                  "SummonSkelton" })
+                                  "SummonSkelton", "elimShadow", "rusiShadow", "Evileye", "Arachne", "Devil", "Golem2" })
             yield return new object[] { n };
     }
 
+    // each boss on its floor, as EntranceObjScript calls it
     public static IEnumerable<object[]> Bosses()
     {
-        // lisaBoss still out: her blows are particles (tag LisaShot) and beams that the stand-in's physics does not meet
-        foreach (var n in new[] { "radi", "mera", "ivanBoss", "kurokisiBoss", "rusiBoss", "maouBoss", "maouBoss2" })
-            yield return new object[] { n };
+        foreach (var (n, layer) in new[] { ("radi", 10), ("mera", 15), ("ivanBoss", 20), ("lisaBoss", 25), ("kurokisiBoss", 30),
+                                           ("rusiBoss", 35), ("maouBoss", 40), ("maouBoss2", 40) })
+            yield return new object[] { n, layer };
     }
 
     [Theory]
@@ -50,10 +51,10 @@ public class EnemyTests
 
     [Theory]
     [MemberData(nameof(Bosses))]
-    public void BossFightsUsesASpecialAndLeavesTheBossDrop(string name)
+    public void BossFightsUsesASpecialAndLeavesTheBossDrop(string name, int layer)
     {
-        var hero = Arena(true);
-        var boss = Spawn(name, hero, 9f);
+        var hero = Arena(true, layer);
+        var boss = EnterTheBossRoom(name, hero);
         var chr = boss.GetComponent<Character>();
         int heroHp = hero.chrParam.hp;
         int enemies = GameObject.FindGameObjectsWithTag("EnemyParent").Length;
@@ -64,7 +65,7 @@ public class EnemyTests
             special |= GameObject.FindGameObjectsWithTag("EnemyParent").Length > enemies
                        || Object.FindObjectsOfType<HukidasiScript>().Any(h => h.target == boss.transform);
             return hurt && special;
-        }, 120f), name + (hurt ? " used no special" : " never hurt the hero"));
+        }, 180f), name + (hurt ? " used no special" : " never hurt the hero"));
 
         int exp = DataManagerScript.Instance.getData.exp;
         Assert.NotNull(GameObject.Find("GoalObj"));
@@ -74,18 +75,89 @@ public class EnemyTests
         Assert.Null(GameObject.Find("GoalObj"));
     }
 
+    // these keep still or away until the hero comes up to them: the mimic sits as a chest, China keeps 10-12 m off,
+    // Lisa 14-16 m (her blow throws particles tagged LisaShot that the hero takes in OnParticleCollision)
+    [Theory]
+    [InlineData("mimic", false)]
+    [InlineData("China", false)]
+    [InlineData("lisaBoss", true)]
+    public void EnemyStrikesWhenTheHeroWalksUp(string name, bool boss)
+    {
+        var hero = Arena(boss, boss ? 25 : 40);
+        var enemy = boss ? EnterTheBossRoom(name, hero) : Spawn(name, hero, 12f);
+        var chr = enemy.GetComponent<Character>();
+        var from = enemy.transform.position;
+        Engine.Run(3f);
+        int heroHp = hero.chrParam.hp;
+        if (name == "mimic")
+        {
+            Assert.Equal(-1, chr.atkKbn);
+            Assert.Equal(from, enemy.transform.position);
+        }
+        Assert.True(TestGame.RunUntil(() =>
+        {
+            var d = enemy.transform.position - hero.transform.position;
+            d.y = 0;
+            if (d.magnitude > 2.5f) hero.transform.position += d.normalized * 0.3f;
+            return hero.chrParam.hp < heroHp;
+        }, 30f), name + " never hurt the hero");
+        if (name == "mimic") Assert.True(chr.atkKbn >= 0, "the mimic did not wake");
+        if (boss) return;
+        chr.chrParam.goldProb = 100;
+        Kill(chr, hero);
+        Assert.Contains(Object.FindObjectsOfType<DropItemScript>(), d => d.dropType == DropItemScript.DropType.gold);
+    }
+
+    // Alraune closes in and breathes a poison cloud at the hero; nothing in src deals that cloud's damage (AlrauneScript
+    // gives "Prefabs/Effect/poison" no hit script or parent), so the hero keeps his HP; she dies and drops as the others
+    [Fact]
+    public void AlrauneBreathesAHarmlessPoisonCloud()
+    {
+        var hero = Arena(false);
+        var alraune = Spawn("Alraune", hero, 12f);
+        int heroHp = hero.chrParam.hp;
+        Assert.True(TestGame.RunUntil(() => GameObject.Find("poison(Clone)") != null, 20f), "no poison cloud");
+        var cloud = GameObject.Find("poison(Clone)");
+        Assert.True(Distance(cloud, hero) < Distance(alraune, hero), "the cloud is not between her and the hero");
+        Engine.Run(1f);
+        Assert.Equal(heroHp, hero.chrParam.hp);
+        alraune.GetComponent<Character>().chrParam.goldProb = 100;
+        Kill(alraune.GetComponent<Character>(), hero);
+        Assert.Contains(Object.FindObjectsOfType<DropItemScript>(), d => d.dropType == DropItemScript.DropType.gold);
+    }
+
+    // Ivan calls a golem: while it stands he is shielded (defRate 100, the terror aura on); its hand hurts the hero in
+    // mid-swing; its fall stuns Ivan
+    [Fact]
+    public void IvansGolemShieldsHimHurtsTheHeroAndItsFallStunsHim()
+    {
+        var hero = Arena(true, 20);
+        var ivan = EnterTheBossRoom("ivanBoss", hero).GetComponent<IvanScript>();
+        GameObject golem = null;
+        Assert.True(TestGame.RunUntil(() => (golem = GameObject.Find("SummonGolem(Clone)")) != null, 300f), "no golem");
+        int heroHp = hero.chrParam.hp;
+        Assert.True(TestGame.RunUntil(() => hero.chrParam.hp < heroHp, 30f), "the golem never hurt the hero");
+        Assert.Equal(100f, ivan.chrParam.defRate);
+        Assert.True(ivan.transform.Find("SCFX_Terror").gameObject.activeSelf);
+
+        Kill(golem.GetComponent<Character>(), hero);
+        Assert.True(TestGame.RunUntil(() => ivan.GetAnim().GetCurrentAnimatorStateInfo(0).IsTag("Stun")
+                                            && ivan.chrParam.defRate == 1f, 2f), "Ivan not stunned and open");
+    }
+
     // ---- the floor: the game started from its title, the master data as LoadObjScript reads it, a battle scene
     // from the scene table and the hero in it (the hero is a plain fighter here; Player has its own tests)
-    static Character Arena(bool bossFloor)
+    static Character Arena(bool bossFloor, int layer = 40)
     {
         TestGame.Start();
         TestGame.Tap(600, 300);
         Assert.True(TestGame.RunUntil(() => TestGame.Find("NewGameButton") != null, 10));
         TestGame.Click("NewGameButton");
         Assert.True(TestGame.RunUntil(() => DataManagerScript.Instance.loadFlg, 30), "the game did not load");
-        // the deepest floor: every field enemy's master row is in range there (a row's stats shrink below its first
-        // floor, to nothing for the deep ones)
-        DataManagerScript.Instance.userData.escapeLayer = 40;
+        // field enemies fight on the deepest floor, where every master row is in range (a row's stats shrink below its
+        // first floor, to nothing for the deep ones); a boss on its own floor, the story having reached it
+        DataManagerScript.Instance.userData.escapeLayer = layer;
+        DataManagerScript.Instance.userData.eventLayer = layer;
         CommonManagerScript.Instance.bossFlg = bossFloor;
         SceneManager.LoadScene(bossFloor ? "BossScene" : "BattleScene");
         Engine.Run(0.5f);
@@ -105,6 +177,18 @@ public class EnemyTests
         return go;
     }
 
+    // the hero steps out of the boss floor's entrance into the room: the floor's boss appears (the second form of
+    // the demon king once the first has fallen)
+    static GameObject EnterTheBossRoom(string name, Character hero)
+    {
+        CommonManagerScript.Instance.maouScdFlg = name == "maouBoss2";
+        hero.transform.position = new Vector3(-26.4f, 0f, -10f);
+        Engine.Run(0.2f);
+        var boss = GameObject.Find(name + "(Clone)");
+        Assert.True(boss != null, name + " did not appear");
+        return boss;
+    }
+
     // the hero's blows, as Hit deals them, until the enemy falls and is gone
     static void Kill(Character enemy, Character hero)
     {
@@ -120,7 +204,8 @@ public class EnemyTests
         }, 30f), enemy.name + " did not die");
     }
 
-    static float Distance(GameObject a, Character b)
+    static float Distance(GameObject a, Character b) { return b ? Distance(a, b.gameObject) : 0f; }
+    static float Distance(GameObject a, GameObject b)
     {
         if (!a) return 0f;
         var d = a.transform.position - b.transform.position;

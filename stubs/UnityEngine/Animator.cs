@@ -7,6 +7,9 @@
 //     "triggers": { "Slash1": "Attack1",
 //                   "Attack": [ { "from": "Attack1", "ints": { "Combo": 1 }, "to": "Attack2" }, { "to": "Attack1" } ] },
 //     "bools":    { "Run": "Run", "Walk": "Walk", "StunFlg": { "from": "any", "to": "Stun" }, "SP1Flg": null } } }
+// A state's "parts": { "ChildPath": [0.3, 0.8] } stands for a clip that swings a part (an arm) into reach or fires an
+// effect: the colliders of a child named in any state's "parts" are enabled, and its particle systems play, only
+// within its window (normalized time) of the current state.
 // A trigger, Play or a true bool leads to the state named like it unless the data says otherwise (null: nowhere).
 // A rule may name "from" (a state, a list, or "any"), "ints"/"bools" that must hold, and "to". Triggers are taken at
 // the animator's update (after LateUpdate), one transition per frame; a trigger no rule accepts stays set, as in Unity.
@@ -117,8 +120,15 @@ namespace UnityEngine
             if (gameObject == null || gameObject.isPrefab) return;
             Prepare();
             stateTime += deltaTime * speed;
-            if (!stateLoops && !heldByBool && stateTime >= stateLength) Enter(exitState ?? DefaultState, false);
-            else CallBehaviours(state, (b, info) => b.OnStateUpdate(this, info, 0));
+            AnimateParts();
+            if (!stateLoops && !heldByBool && stateTime >= stateLength)
+            {
+                // the state its clip ends into is current for at least a frame (the scripts' Update sees it, as during
+                // Unity's transition) before parameters lead on
+                Enter(exitState ?? DefaultState, false);
+                return;
+            }
+            CallBehaviours(state, (b, info) => b.OnStateUpdate(this, info, 0));
 
             if (pendingPlay != null) { var p = pendingPlay; pendingPlay = null; Enter(p, false); return; }
 
@@ -182,6 +192,24 @@ namespace UnityEngine
             stateTag = sd?.tag ?? "";
             exitState = sd?.exit;
             CallBehaviours(name, (b, info) => b.OnStateEnter(this, info, 0));
+        }
+
+        // the parts a clip brings into play only in part of a state (see "parts" above)
+        void AnimateParts()
+        {
+            if (data == null || data.animatedParts.Count == 0) return;
+            AnimStateData sd = null;
+            if (state != null) data.states.TryGetValue(state, out sd);
+            float t = stateLength > 0 ? stateTime / stateLength : 0f;
+            foreach (var path in data.animatedParts)
+            {
+                var part = transform.FindExisting(path);
+                bool on = sd != null && sd.parts.TryGetValue(path, out var w) && t >= w.from && t <= w.to;
+                if (part == null) continue;
+                foreach (var c in part.gameObject.components.OfType<Collider>()) c.enabled = on;
+                foreach (var ps in part.gameObject.components.OfType<ParticleSystem>())
+                    if (on != ps.isPlaying) { if (on) ps.Play(); else ps.Stop(); }
+            }
         }
 
         bool Matches(AnimRule r, bool trigger)
@@ -279,6 +307,7 @@ namespace UnityEngine
         public bool loop;
         public string exit, tag;
         public List<(string type, JsonElement fields)> behaviours = new List<(string, JsonElement)>();
+        public Dictionary<string, (float from, float to)> parts = new Dictionary<string, (float, float)>();
     }
 
     internal sealed class AnimData
@@ -288,6 +317,7 @@ namespace UnityEngine
         public Dictionary<string, AnimStateData> states = new Dictionary<string, AnimStateData>();
         public Dictionary<string, List<AnimRule>> triggers = new Dictionary<string, List<AnimRule>>();
         public List<(string name, List<AnimRule> rules)> bools = new List<(string, List<AnimRule>)>();
+        public HashSet<string> animatedParts = new HashSet<string>();
 
         static Dictionary<string, AnimData> all;
         static string loadedPath;
@@ -330,6 +360,12 @@ namespace UnityEngine
                         else
                             foreach (var b in bs.EnumerateObject()) sd.behaviours.Add((b.Name, b.Value));
                     }
+                    if (v.TryGetProperty("parts", out var parts))
+                        foreach (var a in parts.EnumerateObject())
+                        {
+                            sd.parts[a.Name] = (a.Value[0].GetSingle(), a.Value[1].GetSingle());
+                            d.animatedParts.Add(a.Name);
+                        }
                     d.states[s.Name] = sd;
                 }
             if (e.TryGetProperty("triggers", out var trs))

@@ -34,6 +34,7 @@ namespace UnityEngine
             pendingScene = null; ActiveScene = ""; QuitRequested = false; OpenedUrls.Clear(); building = 0;
             Time.ResetClock();
             Random.InitState(12345);
+            Physics.Reset();
             Input.Clear();
             PlayerPrefs.Reload();
             Resources.ClearCache();

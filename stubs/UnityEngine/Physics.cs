@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics: every Collider is a sphere around its object (size from its scale); overlapping
 // enabled colliders get OnTriggerEnter/Stay/Exit on both objects' scripts each frame; Rigidbody.velocity moves its
-// object; Physics.Raycast hits the ground plane y = 0 and colliders.
+// object; Physics.Raycast hits the ground plane y = 0 and colliders; tagged particle systems send OnParticleCollision.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +108,9 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        // the project's physics setting "Queries Hit Triggers": off here, so that the beams' raycasts (LazerScript,
+        // FireBeamScript) pass the search and activator spheres around the hero and the enemies and meet the bodies
+        public static bool queriesHitTriggers { get; set; } = false;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         // an object made during this frame's Update joins the physics once its scripts have started (next frame), as
@@ -122,6 +125,9 @@ namespace UnityEngine
         {
             return g.components.Any(c => c is MonoBehaviour mb && mb.awoken && !mb.started && !mb.destroyed && mb.isActiveAndEnabled);
         }
+
+        // a new start forgets the pairs that touched before (Engine.Reset)
+        internal static void Reset() { touching.Clear(); }
 
         internal static void Step(float dt)
         {
@@ -177,6 +183,25 @@ namespace UnityEngine
             rb.velocity = v / (1f + rb.drag * dt);
         }
 
+        // particle collisions, plainly: a playing particle system on a tagged object whose particles' reach overlaps a
+        // solid (non-trigger) collider of another object sends OnParticleCollision(its object) to the scripts of the
+        // collider's object, at most once per collider every half second
+        internal static void ParticleCollisions(ParticleSystem ps)
+        {
+            var go = ps.gameObject;
+            if (go.tag == "Untagged" || !go.activeInHierarchy) return;
+            var root = go.transform.root;
+            var center = go.transform.position;
+            foreach (var c in Live().Where(c => !c.isTrigger && c.transform.root != root).ToList())
+            {
+                if ((c.WorldCenter - center).magnitude > ps.radius + c.Radius) continue;
+                if (ps.lastHits.TryGetValue(c, out var at) && Time.time - at < 0.5f) continue;
+                ps.lastHits[c] = Time.time;
+                foreach (var mb in c.gameObject.components.OfType<MonoBehaviour>().ToList())
+                    if (!mb.destroyed && mb.enabled && mb.started) Messages.Call(mb, "OnParticleCollision", go);
+            }
+        }
+
         // the message goes to the collider's object and, when it belongs to a rigidbody further up, to that object too
         static void Send(Collider self, Collider other, string msg)
         {
@@ -202,12 +227,13 @@ namespace UnityEngine
             foreach (var c in Live())
             {
                 if (((1 << c.gameObject.layer) & layerMask) == 0) continue;
+                if (c.isTrigger && !queriesHitTriggers) continue;
                 var oc = origin - c.WorldCenter;
                 float b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - c.Radius * c.Radius;
                 float disc = b * b - cc;
-                if (disc < 0) continue;
+                // as in Unity, a ray does not meet a collider it starts inside
+                if (disc < 0 || cc <= 0) continue;
                 float t = -b - (float)Math.Sqrt(disc);
-                if (t < 0) t = -b + (float)Math.Sqrt(disc);
                 if (t < 0 || t > best) continue;
                 best = t; found = true;
                 hit = new RaycastHit { point = origin + d * t, distance = t, collider = c, normal = (origin + d * t - c.WorldCenter).normalized };

@@ -341,16 +341,21 @@ namespace UnityEngine
             if (playOnAwake) { playing = true; elapsed = 0; }
         }
 
+        // how far its particles fly around the object (the stand-in's whole emission shape), for particle collisions
+        public float radius = 1f;
+        internal readonly Dictionary<Collider, float> lastHits = new Dictionary<Collider, float>();
+
         protected internal override void EngineTick(float deltaTime)
         {
             if (gameObject.isPrefab) return;
             AutoStart();
             if (!playing) return;
             elapsed += deltaTime;
+            Physics.ParticleCollisions(this);
             if (!looping && elapsed >= duration) playing = false;
         }
 
-        protected internal override void OnCloned(Component source) { started = false; playing = false; elapsed = 0; }
+        protected internal override void OnCloned(Component source) { started = false; playing = false; elapsed = 0; lastHits.Clear(); }
     }
 
     public partial class Camera : Behaviour

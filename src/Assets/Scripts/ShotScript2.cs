@@ -62,9 +62,6 @@ public class ShotScript2 : MonoBehaviour {
             c.gameObject.tag == "CompanionParent")) ||
             (this.targetTag != "PlayerParent" && c.gameObject.tag == this.targetTag)
             ) {
-            if (this.parentObject == null) {
-                return;
-            }
             //既に与ダメージ処理を行っている場合には処理を抜ける。
             if (this.hitList.Contains(c.gameObject.GetInstanceID())) {
                 return;   
@@ -100,7 +97,7 @@ public class ShotScript2 : MonoBehaviour {
             return;
         }
 
-        if (Time.timeSinceLevelLoad - startTime > this.fireTime || this.parentObject == null) {
+        if (Time.timeSinceLevelLoad - startTime > this.fireTime) {
             gameObject.transform.position += gameObject.transform.rotation * Vector3.forward * 0.5f;
         } else {
             if (this.parentObject2 == null) {

@@ -23,7 +23,8 @@ public class EnemySearchObjScript : MonoBehaviour
     {
         if (c.gameObject.tag == "PlayerParent" || c.gameObject.tag == "CompanionParent")
         {
-            if (pc.atkKbn == 0 && !pc.chrParam.backFlg && pc.chrParam.hp > 0 && pc.modelObject.activeSelf)
+            // (a mimic sits as a chest, atkKbn -1, until the hero comes: then it wakes and leaps)
+            if (pc.atkKbn <= 0 && !pc.chrParam.backFlg && pc.chrParam.hp > 0 && pc.modelObject.activeSelf)
             {
                 if (pc.GetAnim() != null)
                 {
