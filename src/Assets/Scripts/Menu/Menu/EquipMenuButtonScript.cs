@@ -45,6 +45,7 @@ public class EquipMenuButtonScript : MonoBehaviour {
                     GameObject soulObj = Instantiate(Resources.Load("Prefabs/Menu/Button/EquipSoulButton") as GameObject);
                     soulObj.GetComponent<EquipSoulButtonScript>().soulData = item.sd;
                     soulObj.GetComponent<EquipSoulButtonScript>().soulMaster = item.sm;
+                    soulObj.GetComponent<MenuHpScript>().soulData = item.sd;
 
                     soulObj.transform.FindChild("Image").gameObject.GetComponent<Image>().sprite
                         = Resources.Load<Sprite>("Sprite/" + item.sm.fileName);
