@@ -17,9 +17,6 @@ public class ActorScript : MonoBehaviour {
 
 	void Awake () {
 		anim = GetComponentInChildren<Animator> ();
-		if (anim == null) {
-			anim = GetComponent<Animator> ();
-		}
 	}
 
 	/// <summary>

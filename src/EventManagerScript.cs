@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
@@ -23,13 +22,11 @@ public class EventManagerScript : MonoBehaviour {
 
 	void Start () {
 		CommonManagerScript.Instance.eventEndFlg = false;
-		if (Fade.Instance != null) {
-			Fade.Instance.FadeOut (1.0f);
-		}
+		Fade.Instance.FadeOut (1.0f);
 
 		string scriptName = "Event" + CommonManagerScript.Instance.eventNo.ToString ("0000");
 		Type type = Type.GetType (scriptName);
-		if (type != null && type.IsSubclassOf (typeof(MonoBehaviour))) {
+		if (type != null) {
 			gameObject.AddComponent (type);
 		} else {
 			//スクリプトのないイベント(1～5, 78～80)は続きへ進める

@@ -25,9 +25,6 @@ public class Fade : MonoBehaviour {
 		DontDestroyOnLoad (gameObject);
 
 		fade = GetComponent<FadeImage> ();
-		if (fade == null) {
-			fade = gameObject.AddComponent<FadeImage> ();
-		}
 		cutoutRange = fade.Range;
 	}
 

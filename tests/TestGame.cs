@@ -17,7 +17,12 @@ public static class TestGame
     {
         if (url == null) url = GameServerHost.Start(0, null);
         GameServerHost.System.Reset();
-        dataDir ??= Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        if (dataDir == null)
+        {
+            dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            var made = dataDir;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(made, true); } catch (IOException) { } };
+        }
         Debug.Quiet = Environment.GetEnvironmentVariable("GAME_TEST_LOG") == null;
         HostGame.Boot(url, dataDir);
         return dataDir;

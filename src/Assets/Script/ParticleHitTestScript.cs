@@ -11,17 +11,9 @@ public class ParticleHitTestScript : MonoBehaviour
 
     private List<int> hitList = new List<int>();
 
-    void Start()
-    {
-    }
-
-    void Update()
-    {
-    }
-
     protected virtual void OnTriggerStay(Collider c)
     {
-        if (parentObject == null || parentObject.GetComponent<Character>() == null) return;
+        if (parentObject == null) return;
 
         // 親が主人公側なら敵、敵側なら主人公と仲間が対象
         bool playerSide = parentObject.tag == "PlayerParent" || parentObject.tag == "CompanionParent";

@@ -24,7 +24,7 @@ public class AdMobManagerScript : MonoBehaviour {
 	}
 
 	public void ShowBanner () {
-		if (DataManagerScript.Instance != null && DataManagerScript.Instance.userData != null && DataManagerScript.Instance.userData.adRemove == 1) {
+		if (DataManagerScript.Instance.userData.adRemove == 1) {
 			HideBanner ();
 			return;
 		}

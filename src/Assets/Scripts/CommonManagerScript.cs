@@ -107,7 +107,7 @@ public class CommonManagerScript : MonoBehaviour
 		string sceneName = SceneManager.GetActiveScene ().name;
 		if (sceneName != lastScene) {
 			lastScene = sceneName;
-			if (sceneName == "MainScene" && DataManagerScript.Instance != null) {
+			if (sceneName == "MainScene") {
 				hp = DataManagerScript.Instance.chrData.hp;
 				sp = -1;
 				bossFlg = false;
@@ -177,7 +177,7 @@ public class CommonManagerScript : MonoBehaviour
 		if (volume <= 0.0001f) {
 			return -80f;
 		}
-		return Mathf.Max (-80f, 20f * Mathf.Log10 (Mathf.Min (volume, 1f)));
+		return 20f * Mathf.Log10 (Mathf.Min (volume, 1f));
 	}
 
 	//----------------------------------------------------------------------------
@@ -198,9 +198,6 @@ public class CommonManagerScript : MonoBehaviour
 	// ソウルに装備している武器・装飾品を合わせたステータスをcdに入れる
 	public void SetStatus (ChrData cd, SoulData soul)
 	{
-		if (cd == null || soul == null) {
-			return;
-		}
 		DataManagerScript dm = DataManagerScript.Instance;
 		WeaponData weapon = dm.weaponData.FirstOrDefault (w => soul.weaponSeq != 0 && w.seq == soul.weaponSeq);
 		AccData acc1 = dm.accData.FirstOrDefault (a => soul.acc1Seq != 0 && a.seq == soul.acc1Seq);
@@ -211,15 +208,9 @@ public class CommonManagerScript : MonoBehaviour
 	// 仲間のステータス(仲間の装備で)
 	public void SetCompanionStatus (CompanionData cmp)
 	{
-		if (cmp == null || cmp.soulData == null) {
-			return;
-		}
-		if (cmp.chrData == null) {
-			cmp.chrData = new ChrData ();
-		}
-		WeaponData weapon = (cmp.wepData != null && cmp.wepData.weaponSeq != 0) ? cmp.wepData : null;
-		AccData acc1 = (cmp.acc1Data != null && cmp.acc1Data.accSeq != 0) ? cmp.acc1Data : null;
-		AccData acc2 = (cmp.acc2Data != null && cmp.acc2Data.accSeq != 0) ? cmp.acc2Data : null;
+		WeaponData weapon = (cmp.wepData.weaponSeq != 0) ? cmp.wepData : null;
+		AccData acc1 = (cmp.acc1Data.accSeq != 0) ? cmp.acc1Data : null;
+		AccData acc2 = (cmp.acc2Data.accSeq != 0) ? cmp.acc2Data : null;
 		CalcStatus (cmp.chrData, cmp.soulData, weapon, acc1, acc2);
 	}
 
@@ -322,10 +313,8 @@ public class CommonManagerScript : MonoBehaviour
 
 		GameObject obj = Instantiate (Resources.Load ("Prefabs/Chr/Companion") as GameObject);
 		GameObject player = GameObject.Find ("Player");
-		if (player != null) {
-			obj.transform.position = player.transform.position - player.transform.forward * 1.5f;
-			obj.transform.rotation = player.transform.rotation;
-		}
+		obj.transform.position = player.transform.position - player.transform.forward * 1.5f;
+		obj.transform.rotation = player.transform.rotation;
 	}
 
 	// 仲間メニューの装備変更を終える(サーバーへ保存してメニューに戻る)
@@ -355,10 +344,6 @@ public class CommonManagerScript : MonoBehaviour
 
 	private IEnumerator UpdateEquip (SoulData soul, System.Action after)
 	{
-		if (soul == null) {
-			after ();
-			yield break;
-		}
 		WWWForm form = new WWWForm ();
 		form.AddField ("userSeq", DataManagerScript.Instance.userData.seq);
 		form.AddField ("mainSoulSeq", DataManagerScript.Instance.userData.soulSeq);

@@ -17,10 +17,8 @@ public class EquipCmpWeaponButtonScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		if (weaponData != null) {
-			if (DataManagerScript.Instance.comData [cmpScript.comIdx].wepData.seq == weaponData.seq) {
-				gameObject.GetComponent<Button> ().interactable = false;
-			}
+		if (DataManagerScript.Instance.comData [cmpScript.comIdx].wepData.seq == weaponData.seq) {
+			gameObject.GetComponent<Button> ().interactable = false;
 		}
 	}
 

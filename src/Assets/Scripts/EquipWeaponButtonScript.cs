@@ -16,13 +16,11 @@ public class EquipWeaponButtonScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		if (weaponData != null) {
-			var soulData = DataManagerScript.Instance.soulData.Where (sd => {
-				return sd.seq == DataManagerScript.Instance.userData.soulSeq;
-			}).SingleOrDefault ();
-			if (soulData != null && soulData.weaponSeq == weaponData.seq) {
-				gameObject.GetComponent<Button> ().interactable = false;
-			}
+		var soulData = DataManagerScript.Instance.soulData.Where (sd => {
+			return sd.seq == DataManagerScript.Instance.userData.soulSeq;
+		}).SingleOrDefault ();
+		if (soulData.weaponSeq == weaponData.seq) {
+			gameObject.GetComponent<Button> ().interactable = false;
 		}
 	}
 
@@ -36,11 +34,9 @@ public class EquipWeaponButtonScript : MonoBehaviour {
 		var comnData = DataManagerScript.Instance.comData.Where (cd => {
 			return cd.soulData.soulSeq == soulData.soulSeq;
 		}).SingleOrDefault ();
-		if (comnData != null) {
-			comnData.soulData.weaponSeq = weaponData.seq;
-			comnData.wepData = weaponData;
-			CommonManagerScript.Instance.SetCompanionStatus (comnData);
-		}
+		comnData.soulData.weaponSeq = weaponData.seq;
+		comnData.wepData = weaponData;
+		CommonManagerScript.Instance.SetCompanionStatus (comnData);
 
 		CommonManagerScript.Instance.SetStatus ();
 		var subObj = GameObject.FindGameObjectWithTag ("Menu").transform.FindChild ("DetailText").GetComponent<Text> ();

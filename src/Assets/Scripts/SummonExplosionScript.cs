@@ -6,20 +6,11 @@ public class SummonExplosionScript : MonoBehaviour
 {
 	public GameObject parentObject;
 
-	private GameObject cameraObject;
 	private List<int> hitList = new List<int>();
 
 	void Start ()
 	{
-		cameraObject = GameObject.Find("ParentCameraObject");
-		if (cameraObject != null)
-		{
-			iTween.ShakePosition(cameraObject, iTween.Hash("x", 0.3f, "y", 0.3f, "time", 0.5f));
-		}
-	}
-
-	void Update ()
-	{
+		iTween.ShakePosition(GameObject.Find("ParentCameraObject"), iTween.Hash("x", 0.3f, "y", 0.3f, "time", 0.5f));
 	}
 
 	protected virtual void OnTriggerStay(Collider c)

@@ -12,8 +12,6 @@ public class SummonSkelton : Human
 	// 武器コライダー（子の AtkCollider の Hit）
 	private Collider atkCollider;
 
-	public float hpRate = 1.0f;
-
 	// 攻撃を始める距離
 	private float atkRange = 3.0f;
 
@@ -24,7 +22,6 @@ public class SummonSkelton : Human
 		base.Start ();
 
 		chrParam.SetParam(DataManagerScript.Instance.masterData.enemyMaster.Where(m => m.seq == 4).SingleOrDefault());
-		chrParam.maxHp = (int)(chrParam.maxHp * hpRate);
 		chrParam.hp = chrParam.maxHp;
 		atkKbn = 0;
 
@@ -32,13 +29,10 @@ public class SummonSkelton : Human
 		cmpObj = GameObject.FindGameObjectWithTag("CompanionParent");
 
 		Hit hit = transform.FindChild("AtkCollider").GetComponent<Hit>();
-		if (hit != null)
-		{
-			hit.parentObject = this;
-			hit.targetTag = "PlayerParent";
-			atkCollider = hit.GetComponent<Collider>();
-			atkCollider.enabled = false;
-		}
+		hit.parentObject = this;
+		hit.targetTag = "PlayerParent";
+		atkCollider = hit.GetComponent<Collider>();
+		atkCollider.enabled = false;
 	}
 
 	protected override void Update ()
@@ -48,10 +42,7 @@ public class SummonSkelton : Human
 		base.Update ();
 
 		AnimatorStateInfo info = anim.GetCurrentAnimatorStateInfo(0);
-		if (atkCollider != null)
-		{
-			atkCollider.enabled = info.IsName("Attack1") && chrParam.hp > 0;
-		}
+		atkCollider.enabled = info.IsName("Attack1") && chrParam.hp > 0;
 
 		// 倒れた・パニック中は何もしない
 		if (chrParam.hp <= 0 || anim.GetBool("PanicFlg"))

@@ -16,10 +16,7 @@ public class TvButtonScript : MonoBehaviour {
 		MovieNoButtonScript noButton = FindObjectsOfType<GameObject> ()
 			.Where (g => g.transform.parent == null)
 			.Select (g => g.GetComponentInChildren<MovieNoButtonScript> (true))
-			.FirstOrDefault (s => s != null);
-		if (noButton == null) {
-			return;
-		}
+			.First (s => s != null);
 
 		Time.timeScale = 0;
 		BGMManagerScript.Instance.PauseBGM ();
@@ -34,9 +31,6 @@ public class TvButtonScript : MonoBehaviour {
 		tvCameraObject.SetActive (true);
 		noButton.movieBoxObj.SetActive (true);
 
-		GameObject yesButton = GameObject.Find ("YesButton");
-		if (yesButton != null) {
-			yesButton.GetComponent<Button> ().interactable = true;
-		}
+		GameObject.Find ("YesButton").GetComponent<Button> ().interactable = true;
 	}
 }

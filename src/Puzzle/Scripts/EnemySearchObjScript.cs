@@ -14,11 +14,6 @@ public class EnemySearchObjScript : MonoBehaviour
         }
     }
 
-    void Update ()
-    {
-
-    }
-
     protected virtual void OnTriggerStay(Collider c)
     {
         if (c.gameObject.tag == "PlayerParent" || c.gameObject.tag == "CompanionParent")

@@ -20,10 +20,6 @@ public class GroundImpactHitScript : MonoBehaviour
 		startTime = Time.timeSinceLevelLoad;
 	}
 
-	void Update ()
-	{
-	}
-
 	protected virtual void OnTriggerStay(Collider c)
 	{
 		if (parentObject == null || Time.timeSinceLevelLoad - startTime > hitTime) return;
@@ -44,7 +40,7 @@ public class GroundImpactHitScript : MonoBehaviour
 				int damage = c.gameObject.GetComponent<Character>().chrParam.SetDamage(parentObject.GetComponent<Character>().chrParam, 1.5f);
 				c.gameObject.GetComponent<Character> ().Damage (damage, rot * Vector3.forward * 40, top, 0, parentObject);
 
-				if (targetTag == "PlayerParent" && cameraObject != null)
+				if (targetTag == "PlayerParent")
 				{
 					iTween.ShakePosition(cameraObject, iTween.Hash("x", 0.3f, "y", 0.3f, "time", 0.5f));
 				}

@@ -16,10 +16,7 @@ public class FireBallScript : MonoBehaviour
     void Start()
     {
         angle = transform.rotation.eulerAngles.y;
-        if (parentObject != null)
-        {
-            height = transform.position.y - parentObject.transform.position.y;
-        }
+        height = transform.position.y - parentObject.transform.position.y;
     }
 
     void Update()

@@ -10,10 +10,6 @@ public class FireBallScript2 : MonoBehaviour
     private List<int> hitList = new List<int>();
     private float clearTime;
 
-    void Start()
-    {
-    }
-
     void Update()
     {
         if (Time.timeScale == 0) return;

@@ -24,7 +24,7 @@ public class SpecialMoveManagerScript : MonoBehaviour
     public GameObject ExecuteSkill(int weaponType, int skillNo, GameObject user, Animator anim)
     {
         Character chr = user.GetComponent<Character>();
-        if (chr.chrParam.hp <= 0 || anim == null)
+        if (chr.chrParam.hp <= 0)
         {
             return null;
         }
@@ -167,7 +167,7 @@ public class SpecialMoveManagerScript : MonoBehaviour
             default: //剣：十字斬り 長剣：回転斬り 双剣：乱れ斬り(範囲に連続ヒット)
                 string[] names = { "CrossSlash", "SpinSlash", "DualSlash" };
                 float[] times = { 0.5f, 1f, 1.5f };
-                int idx = Mathf.Clamp(weaponType, 0, 2);
+                int idx = weaponType;
                 hitObj = (GameObject)Instantiate(Resources.Load("Prefabs/Skill/" + names[idx]));
                 hitObj.transform.position = user.transform.position + user.transform.forward * (idx == 1 ? 0f : 1.5f);
                 hitObj.transform.rotation = user.transform.rotation;

@@ -12,14 +12,6 @@ public class pillarDamageScript : MonoBehaviour
 
     private List<int> hitList = new List<int>();
 
-    void Start()
-    {
-    }
-
-    void Update()
-    {
-    }
-
     protected virtual void OnTriggerStay(Collider c)
     {
         if (parentObject == null) return;

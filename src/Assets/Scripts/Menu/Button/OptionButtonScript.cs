@@ -20,10 +20,7 @@ public class OptionButtonScript : MonoBehaviour {
             {
                 return;
             }
-            if (AdMobManagerScript.Instance != null)
-            {
-                AdMobManagerScript.Instance.HideBanner();
-            }
+            AdMobManagerScript.Instance.HideBanner();
 
             GameObject optionBox = Instantiate(Resources.Load("Prefabs/Menu/OptionBox") as GameObject);
             GameObject canvas = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
@@ -36,10 +33,7 @@ public class OptionButtonScript : MonoBehaviour {
         }
         else
         {
-            if (AdMobManagerScript.Instance != null)
-            {
-                AdMobManagerScript.Instance.ShowBanner();
-            }
+            AdMobManagerScript.Instance.ShowBanner();
 
             Destroy(optionBoxObj);
 
