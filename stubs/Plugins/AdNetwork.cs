@@ -2,7 +2,7 @@
 // A BannerView only records whether it is loaded and shown; AdMobManagerScript is the only user.
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdSize
     {
@@ -28,6 +28,5 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) { IsLoaded = true; IsShown = true; }
         public void Show() { IsShown = true; }
         public void Hide() { IsShown = false; }
-        public void Destroy() { IsShown = false; IsLoaded = false; }
     }
 }

@@ -16,18 +16,7 @@ namespace LitJson
 
     public interface IJsonWrapper
     {
-        bool IsArray { get; }
-        bool IsObject { get; }
-        bool IsString { get; }
-        bool IsInt { get; }
-        bool IsLong { get; }
-        bool IsDouble { get; }
-        bool IsBoolean { get; }
-        JsonType GetJsonType();
-        bool GetBoolean();
-        double GetDouble();
         int GetInt();
-        long GetLong();
         string GetString();
     }
 
@@ -51,15 +40,6 @@ namespace LitJson
         public JsonData(long l) { type = JsonType.Long; value = l; }
         public JsonData(double d) { type = JsonType.Double; value = d; }
         public JsonData(string s) { type = JsonType.String; value = s; }
-
-        public bool IsArray { get { return type == JsonType.Array; } }
-        public bool IsObject { get { return type == JsonType.Object; } }
-        public bool IsString { get { return type == JsonType.String; } }
-        public bool IsInt { get { return type == JsonType.Int; } }
-        public bool IsLong { get { return type == JsonType.Long; } }
-        public bool IsDouble { get { return type == JsonType.Double; } }
-        public bool IsBoolean { get { return type == JsonType.Boolean; } }
-        public JsonType GetJsonType() { return type; }
 
         public int Count
         {
@@ -91,21 +71,10 @@ namespace LitJson
             }
         }
 
-        public bool GetBoolean() { if (type != JsonType.Boolean) throw new InvalidOperationException("JsonData instance doesn't hold a boolean"); return (bool)value; }
-        public double GetDouble() { if (type != JsonType.Double) throw new InvalidOperationException("JsonData instance doesn't hold a double"); return (double)value; }
         public int GetInt() { if (type != JsonType.Int) throw new InvalidOperationException("JsonData instance doesn't hold an int"); return (int)value; }
-        public long GetLong() { if (type != JsonType.Long) throw new InvalidOperationException("JsonData instance doesn't hold a long"); return (long)value; }
         public string GetString() { if (type != JsonType.String) throw new InvalidOperationException("JsonData instance doesn't hold a string"); return (string)value; }
 
-        public static explicit operator bool(JsonData data) { if (data.type != JsonType.Boolean) throw new InvalidCastException("Instance of JsonData doesn't hold a boolean"); return (bool)data.value; }
-        public static explicit operator double(JsonData data) { if (data.type != JsonType.Double) throw new InvalidCastException("Instance of JsonData doesn't hold a double"); return (double)data.value; }
         public static explicit operator int(JsonData data) { if (data.type != JsonType.Int) throw new InvalidCastException("Instance of JsonData doesn't hold an int"); return (int)data.value; }
-        public static explicit operator long(JsonData data)
-        {
-            if (data.type == JsonType.Int) return (int)data.value;
-            if (data.type != JsonType.Long) throw new InvalidCastException("Instance of JsonData doesn't hold a long");
-            return (long)data.value;
-        }
         public static explicit operator string(JsonData data)
         {
             if (data == null) return null;

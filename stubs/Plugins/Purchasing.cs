@@ -8,13 +8,13 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+        ExistingPurchasePending, ProductUnavailable,
+        UserCancelled
     }
 
     public interface IStoreListener
@@ -29,7 +29,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -63,7 +62,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -72,7 +70,6 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(List<Product> list) { this.list = list; }
         public Product[] all { get { return list.ToArray(); } }
         public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
-        public Product WithStoreSpecificID(string id) { return list.FirstOrDefault(p => p.definition.storeSpecificId == id); }
     }
 
     public class PurchaseEventArgs
@@ -148,18 +145,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get { return collection; } }
-
-        public void InitiatePurchase(string productId)
-        {
-            Product product = collection.WithID(productId);
-            if (product == null)
-            {
-                listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, productId, ProductType.Consumable)) { availableToPurchase = false },
-                    PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
-            InitiatePurchase(product);
-        }
 
         public void InitiatePurchase(Product product)
         {

@@ -42,7 +42,7 @@ namespace TextFx
         public ActionFloatProgression m_delay_progression = new ActionFloatProgression();
     }
 
-    public enum ValueProgression { Constant, Random, Eased, EasedCustom }
+    public enum ValueProgression { Eased }
 
     public class ActionFloatProgression
     {

@@ -30,13 +30,10 @@ public class iTween : MonoBehaviour
         return hashTable;
     }
 
-    public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, "move"); }
-    public static void RotateTo(GameObject target, Vector3 rotation, float time) { RotateTo(target, Hash("rotation", rotation, "time", time)); }
     public static void RotateTo(GameObject target, Hashtable args) { Launch(target, args, "rotate"); }
     public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, "scale"); }
-    public static void ShakePosition(GameObject target, Vector3 amount, float time) { ShakePosition(target, Hash("amount", amount, "time", time)); }
     public static void ShakePosition(GameObject target, Hashtable args) { Launch(target, args, "shake"); }
 
     // ---- the running tween ----

@@ -32,12 +32,7 @@ namespace UnityEngine
         internal bool looping;
 
         public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
-        public int tagHash { get { return Animator.StringToHash(stateTag ?? ""); } }
         public float normalizedTime { get { return len > 0 ? time / len : 0f; } }
-        public float length { get { return len; } }
-        public bool loop { get { return looping; } }
         public bool IsName(string name) { return stateName != null && (name == stateName || name == "Base Layer." + stateName); }
         public bool IsTag(string tag) { return stateName != null && (stateTag ?? "") == tag; }
     }
@@ -95,14 +90,12 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { if (!triggers.Contains(name)) triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetBool(string name, bool value) { bools[name] = value; if (!boolOrder.Contains(name)) boolOrder.Add(name); }
         public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
         public void SetInteger(string name, int value) { ints[name] = value; }
         public int GetInteger(string name) { return ints.TryGetValue(name, out var v) ? v : 0; }
         public void Play(string stateName) { Play(stateName, -1); }
         public void Play(string stateName, int layer) { pendingPlay = StripLayer(stateName); }
-        public void Play(string stateName, int layer, float normalizedTime) { pendingPlay = StripLayer(stateName); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {

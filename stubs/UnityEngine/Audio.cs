@@ -13,7 +13,6 @@ namespace UnityEngine
     public partial class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
         public bool playOnAwake = true;
         public float time;
@@ -66,6 +65,5 @@ namespace UnityEngine.Audio
 
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
-        public bool ClearFloat(string name) { return values.Remove(name); }
     }
 }

@@ -13,12 +13,10 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddField(string fieldName, float f) { AddField(fieldName, f.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
         public byte[] data
         {
             get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); }
         }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
     }
 
     public class WWW : IDisposable
@@ -32,12 +30,8 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
-        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
-        public Texture2D texture { get { return new Texture2D(); } }
 
         public WWW(string url) : this(url, (byte[])null) { }
-        public WWW(string url, WWWForm form) : this(url, form?.data) { }
         public WWW(string url, byte[] postData)
         {
             this.url = url;

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector3 center { get; set; }
-        public PhysicMaterial material { get; set; }
         public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParentStrict<Rigidbody>(); } }
         internal virtual float LocalRadius { get { return 0.5f; } }
         internal float Radius
@@ -21,11 +20,6 @@ namespace UnityEngine
         internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
         public Bounds bounds { get { var r = Radius; return new Bounds(WorldCenter, new Vector3(2 * r, 2 * r, 2 * r)); } }
         public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
-        public Vector3 ClosestPoint(Vector3 p)
-        {
-            var d = p - WorldCenter;
-            return d.magnitude <= Radius ? p : WorldCenter + d.normalized * Radius;
-        }
     }
     public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; internal override float LocalRadius { get { return radius; } } }
     public partial class BoxCollider : Collider
@@ -39,37 +33,17 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
         internal override float LocalRadius { get { return Math.Max(radius, height * 0.5f); } }
     }
-    public partial class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
-    public partial class CharacterController : Collider { public float radius { get; set; } = 0.5f; }
-    public partial class Collider2D : Behaviour { public bool isTrigger { get; set; } }
-    public partial class BoxCollider2D : Collider2D { }
-    public partial class CircleCollider2D : Collider2D { }
-    public class PhysicMaterial : Object { }
+    public partial class Collider2D : Behaviour { }
 
-    public enum RigidbodyConstraints { None = 0, FreezePositionY = 4, FreezeRotation = 112, FreezeAll = 126 }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum RigidbodyConstraints { FreezeRotation = 112 }
 
     public partial class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-        public void AddForce(Vector3 f, ForceMode mode)
-        {
-            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? f / (mode == ForceMode.Impulse ? mass : 1f) : f * Time.deltaTime / mass;
-        }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion q) { transform.rotation = q; }
-        public void Sleep() { velocity = Vector3.zero; }
-        public void WakeUp() { }
     }
 
     public struct RaycastHit
@@ -78,22 +52,10 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) { return origin + direction * d; }
     }
 
     public struct LayerMask
     {
-        public int value;
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
         static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public static int NameToLayer(string name)
         {
@@ -101,8 +63,6 @@ namespace UnityEngine
             if (i < 0) { names.Add(name); i = names.Count - 1; }
             return i;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
-        public static int GetMask(params string[] layers) { int m = 0; foreach (var l in layers) m |= 1 << NameToLayer(l); return m; }
     }
 
     public static class Physics
@@ -244,18 +204,6 @@ namespace UnityEngine
                 if (t >= 0 && t < best) { hit = new RaycastHit { point = origin + d * t, distance = t, normal = Vector3.up }; found = true; }
             }
             return found;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity)
-        {
-            return Raycast(origin, direction, out _, maxDistance);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity)
-        {
-            return Raycast(ray.origin, ray.direction, out hit, maxDistance);
-        }
-        public static Collider[] OverlapSphere(Vector3 p, float r)
-        {
-            return Live().Where(c => (c.WorldCenter - p).magnitude <= r + c.Radius).ToArray();
         }
     }
 

@@ -14,20 +14,12 @@ namespace UnityEngine
         bool ownMaterials;   // Unity gives a renderer its own copy of its materials on the first .material access
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
         public Material material
         {
             get { return Own()[0]; }
             set { if (mats.Length == 0) mats = new Material[1]; else mats = (Material[])mats.Clone(); mats[0] = value; ownMaterials = true; }
         }
-        public Material sharedMaterial
-        {
-            get { return mats.Length > 0 ? mats[0] : null; }
-            set { if (mats.Length == 0) mats = new Material[1]; else mats = (Material[])mats.Clone(); mats[0] = value; }
-        }
-        public Material[] materials { get { return (Material[])Own().Clone(); } set { mats = value == null ? new Material[0] : (Material[])value.Clone(); ownMaterials = true; } }
-        public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = value == null ? new Material[0] : (Material[])value.Clone(); } }
 
         Material[] Own()
         {
@@ -44,24 +36,16 @@ namespace UnityEngine
     }
 
     public partial class MeshRenderer : Renderer { }
-    public partial class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 
     public partial class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[2];
-        public int positionCount
-        {
-            get { return points.Length; }
-            set { var p = new Vector3[Math.Max(0, value)]; Array.Copy(points, p, Math.Min(points.Length, p.Length)); points = p; }
-        }
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds: " + index); return; }
             points = (Vector3[])points.Clone();
             points[index] = position;
         }
-        public Vector3 GetPosition(int index) { return points[index]; }
-        public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
     }
 
     public partial class Material : Object
@@ -81,7 +65,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { floats = new Dictionary<string, float>(floats) { [name] = value }; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out var v) ? v : 0f; }
     }
 
     public partial class Texture : Object
@@ -90,7 +73,7 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     // Pixels are kept as 8-bit RGBA (as an RGB24/RGBA32 texture holds them), made on first use, white at first.
     public partial class Texture2D : Texture
@@ -116,17 +99,6 @@ namespace UnityEngine
             return pixels;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return Color.clear;
-            x = Math.Clamp(x, 0, width - 1); y = Math.Clamp(y, 0, height - 1);
-            return Pixels()[y * width + x];
-        }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height) return;
-            Pixels()[y * width + x] = color;
-        }
         public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -140,7 +112,6 @@ namespace UnityEngine
                 }
             return r;
         }
-        public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
             if (colors == null || colors.Length < blockWidth * blockHeight) throw new ArgumentException("Texture2D.SetPixels: the array is smaller than the block");
@@ -153,8 +124,6 @@ namespace UnityEngine
                 }
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 
     public partial class Sprite : Object
@@ -171,7 +140,7 @@ namespace UnityEngine
         }
     }
 
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum MeshTopology { Triangles = 0, Quads = 2 }
 
     public struct CombineInstance
     {
@@ -190,7 +159,6 @@ namespace UnityEngine
         MeshTopology[] topologies = { MeshTopology.Triangles };
 
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
         public int vertexCount { get { return verts.Length; } }
         public int subMeshCount
@@ -240,7 +208,6 @@ namespace UnityEngine
         }
 
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var v = new List<Vector3>(); var nm = new List<Vector3>(); var u = new List<Vector2>();

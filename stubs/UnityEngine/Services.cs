@@ -18,8 +18,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
 
         internal static void Advance(float frame)
         {
@@ -61,15 +59,6 @@ namespace UnityEngine
         public static Touch[] touches { get { return current.ToArray(); } }
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 mousePosition { get { return current.Length > 0 ? (Vector3)current[0].position : Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return current.Length > 0 && button == 0; }
-        public static bool GetMouseButtonDown(int button) { return current.Any(t => t.phase == TouchPhase.Began) && button == 0; }
-        public static bool GetMouseButtonUp(int button) { return current.Any(t => t.phase == TouchPhase.Ended) && button == 0; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
 
         static List<Touch> Frame(int index)
         {
@@ -99,7 +88,6 @@ namespace UnityEngine
             }
             AddTouch(to, TouchPhase.Ended, fingerId, frames + 1);
         }
-        public static bool Pending { get { return queue.Any(f => f.Count > 0); } }
 
         internal static void BeginFrame()
         {
@@ -117,36 +105,22 @@ namespace UnityEngine
         internal static void Clear() { queue.Clear(); current = new Touch[0]; last.Clear(); }
     }
 
-    public enum KeyCode { None, Escape, Space, Return, Mouse0 }
-
     public static class Screen
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi { get { return 160f; } }
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         public static void SetResolution(int w, int h, bool full, int refreshRate) { SetResolution(w, h, full); }
     }
-    public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
-    public enum SystemLanguage { Japanese, English }
+    public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
 
     public static class Application
     {
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
-        public static string dataPath { get { return Engine.ResourcesPath; } }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static string version { get { return "1.0"; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url)
         {
             Engine.OpenedUrls.Add(url);
@@ -166,20 +140,12 @@ namespace UnityEngine
             if (!Quiet) Console.WriteLine(s);
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
     }
 
-    public class PlayerPrefsException : Exception { public PlayerPrefsException(string m) : base(m) { } }
+    public class PlayerPrefsException : Exception { }
 
     // Kept in a JSON file in the data folder (Engine.DataPath), so a second start sees what the first saved.
     public static class PlayerPrefs
@@ -203,17 +169,9 @@ namespace UnityEngine
         internal static void Reload() { values = null; }
 
         public static void SetString(string key, string value) { Values[key] = "s" + value; }
-        public static void SetInt(string key, int value) { Values[key] = "i" + value; }
-        public static void SetFloat(string key, float value) { Values[key] = "f" + value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string def) { return Values.TryGetValue(key, out var v) && v[0] == 's' ? v.Substring(1) : def; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int def) { return Values.TryGetValue(key, out var v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : def; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float def) { return Values.TryGetValue(key, out var v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : def; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             if (values == null) return;
@@ -226,37 +184,21 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random(12345);
         public static void InitState(int seed) { rng = new System.Random(seed); }
-        public static int seed { set { InitState(value); } }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static float value { get { return (float)rng.NextDouble(); } }
-        public static Vector3 insideUnitSphere { get { return new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)) * 0.57f; } }
-        public static Vector2 insideUnitCircle { get { return new Vector2(Range(-1f, 1f), Range(-1f, 1f)) * 0.7f; } }
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 
     public static class JsonUtility
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
-        public static string ToJson(object obj, bool pretty) { return ToJson(obj); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspectorAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type a, Type b) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
-    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string m) { } }
-    [AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 
     public partial class AudioClip : Object { }
     public partial class RuntimeAnimatorController : Object { }
@@ -266,43 +208,21 @@ namespace UnityEngine
     public partial class Texture2D : Texture { }
     public partial class Avatar : Object { }
     public partial class Mesh : Object { }
-    public partial class TextAsset : Object
-    {
-        public string text { get; set; } = "";
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
-    }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
 
     public struct Scene
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return true; } }
-        public bool IsValid() { return true; }
     }
 
     // Scenes are built by the host's scene table (Engine.Scenes); a load happens at the end of the frame.
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
-        public static void LoadScene(int buildIndex) { Engine.RequestScene(Engine.Scenes.Keys.ElementAtOrDefault(buildIndex) ?? ""); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { Engine.RequestScene(sceneName); return new AsyncOperation(); }
         public static Scene GetActiveScene() { return new Scene { name = Engine.ActiveScene, buildIndex = Engine.Scenes.Keys.ToList().IndexOf(Engine.ActiveScene) }; }
-        public static int sceneCount { get { return 1; } }
-    }
-}
-
-namespace UnityEngine.EventSystems
-{
-    public class EventSystem : MonoBehaviour
-    {
-        public static EventSystem current { get; set; }
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }

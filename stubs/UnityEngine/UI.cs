@@ -30,7 +30,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -51,8 +50,6 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField] Texture m_Texture;
-        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
     public struct ColorBlock
