@@ -90,8 +90,13 @@ public class StoryTests
             Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene") && GameObject.Find("EventManager") != null, 2));
             if (no == 76) Assert.Equal(4, SaveManagerScript.Load<PrepareScript.PrepareData>("PrepareData").firstPlayKbn);
         }
-        else if (no == 8)   // the review box, shown over the event
-            Assert.True(TapUntil(() => GameObject.Find("EvalCanvas").transform.Find("MainPanel/EvalBox(Clone)") != null, 120));
+        else if (no == 8)   // the review box, shown over the event; its OK counts the floor and goes to town
+        {
+            Assert.True(TapUntil(() => TestGame.Find("OkButton") != null, 120), "no review box");
+            TestGame.Click("OkButton");
+            Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("MainScene"), 10), "not in town");
+            Assert.Equal(layer + 1, ServerUser().EVENT_LAYER);
+        }
         else if (no == 57)
             Assert.True(TapUntil(() => TestGame.SceneIs("BossScene"), 120), "no fight with the Demon King");
         else if (no == 75)
