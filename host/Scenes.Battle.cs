@@ -22,6 +22,7 @@ public static partial class SceneTable
 
     static void BattleScene()
     {
+        Obj("Init").AddComponent<Init>();   // the scene's setup: frame rate, uncovers the screen
         var floor = Floor(FloorStart, true);
         var factory = Obj("EnemyFactory", FloorStart);
         Trigger(factory, 40f);
@@ -42,6 +43,7 @@ public static partial class SceneTable
 
     static void BossScene()
     {
+        Obj("Init").AddComponent<Init>();   // the scene's setup: frame rate, uncovers the screen
         var floor = Floor(BossStart, true);
         // leaving the entrance calls the boss; the goal opens when the boss is gone (BossScript.OnDestroy)
         var entrance = Obj("EntranceObj", BossStart);
@@ -54,6 +56,7 @@ public static partial class SceneTable
 
     static void TutorialScene()
     {
+        Obj("Init").AddComponent<Init>();   // the scene's setup: frame rate, uncovers the screen
         BattleView(FloorStart, false);
         Hero(FloorStart);
         Obj("EndManager").AddComponent<EndManagerTutorial>();

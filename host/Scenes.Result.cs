@@ -10,6 +10,7 @@ public static partial class SceneTable
 {
     static void ResultScene()
     {
+        Obj("Init").AddComponent<Init>();   // the scene's setup: frame rate, uncovers the screen
         Camera();
         var panel = Canvas();
         UI("TitleText", panel, "RESULT");

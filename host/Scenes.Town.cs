@@ -23,6 +23,7 @@ public static partial class SceneTable
 
     static void MainScene()
     {
+        Obj("Init").AddComponent<Init>();   // the scene's setup: frame rate, uncovers the screen
         var mainCamera = Camera("Main Camera", new Vector3(0f, 12f, -14f));
         var panel = Canvas();
         var canvas = panel.parent;

@@ -221,6 +221,8 @@ public class TownTests
         Press("はい");
         Assert.All(GameObject.FindGameObjectsWithTag("MenuButton"), b => Assert.False(b.GetComponent<Button>().interactable));
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("BattleScene"), 3));
+        Assert.Equal(1f, Fade.Instance.GetComponent<FadeImage>().Range);   // covered by the fade, then the floor's Init uncovers it
+        Assert.True(TestGame.RunUntil(() => Fade.Instance.GetComponent<FadeImage>().Range == 0f, 2));
     }
 
     // ---- rules ----
