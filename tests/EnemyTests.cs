@@ -14,7 +14,7 @@ public class EnemyTests
         // SummonGolem fights only beside Ivan (IvansGolemShields...)
         foreach (var n in new[] { "Slime", "ShadowMan", "James", "Zombie", "Hana", "LizardMan", "Lizardman", "sakyubasu",
                                   "StrangeMan", "Harpie", "Lamia", "Gargoyle", "obake", "WoodMan", "yukionna", "Cyclops",
-                                  "SummonSkelton", "elimShadow", "rusiShadow", "Evileye", "Arachne", "Devil", "Golem2" })
+                                  "SummonSkelton", "elimShadow", "rusiShadow", "Evileye", "Arachne", "Devil", "Golem2", "LeoCmp" })
             yield return new object[] { n };
     }
 
