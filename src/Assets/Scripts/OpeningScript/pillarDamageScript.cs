@@ -9,6 +9,8 @@ public class pillarDamageScript : MonoBehaviour
     public float rate = 1.0f;
     // ノックバックの強さ
     public float knockRate = 10f;
+    // ダメージの種類（Character.Damage の type）
+    protected int dmgType = 0;
 
     private List<int> hitList = new List<int>();
 
@@ -30,7 +32,7 @@ public class pillarDamageScript : MonoBehaviour
                 rot.eulerAngles = new Vector3(0, -Mathf.Atan2(z, x) * Mathf.Rad2Deg + 90, 0);
 
                 int dmg = c.gameObject.GetComponent<Character>().chrParam.SetDamage(parentObject.GetComponent<Character>().chrParam, rate);
-                c.gameObject.GetComponent<Character>().Damage(dmg, rot * Vector3.forward * knockRate, hitPos, 0, parentObject);
+                c.gameObject.GetComponent<Character>().Damage(dmg, rot * Vector3.forward * knockRate, hitPos, dmgType, parentObject);
             }
         }
     }
