@@ -26,6 +26,17 @@ public static class HostGame
             ?? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
+    // The active button whose label (the text of its child "Text", or "NameText" for list entries) reads so, written
+    // as Look prints it.
+    public static Button ButtonLabelled(string label)
+    {
+        return Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy &&
+            b.transform.Cast<Transform>().Any(c => (c.name == "Text" || c.name == "NameText") && Shown(c.GetComponent<Text>().text) == label));
+    }
+
+    // A text as Look prints it: a line break written " / ".
+    public static string Shown(string text) { return text.Replace("\n", " / "); }
+
     // The scene: active objects and the texts on screen.
     public static string Look()
     {
@@ -41,7 +52,7 @@ public static class HostGame
         if (!t.gameObject.activeSelf) return;
         var text = t.GetComponents<Text>().FirstOrDefault();
         var line = new string(' ', depth * 2) + t.gameObject.name;
-        if (text != null && text.text.Length > 0) line += "  \"" + text.text.Replace("\n", " / ") + "\"";
+        if (text != null && text.text.Length > 0) line += "  \"" + Shown(text.text) + "\"";
         var button = t.GetComponents<Button>().FirstOrDefault();
         if (button != null) line += button.interactable ? "  [button]" : "  [button off]";
         sb.AppendLine(line);

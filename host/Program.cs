@@ -52,6 +52,15 @@ public static class Program
                     Engine.Run(0.5f);
                     break;
                 }
+            case "press":
+                {
+                    var label = line.Substring(w[0].Length).Trim();
+                    var button = HostGame.ButtonLabelled(label);
+                    if (button == null) { Console.WriteLine("no button labelled " + label); break; }
+                    if (!button.Click()) Console.WriteLine(label + " is not interactable");
+                    Engine.Run(0.5f);
+                    break;
+                }
             case "type":
                 {
                     var go = HostGame.FindActive(w[1]);
@@ -63,7 +72,7 @@ public static class Program
             case "scene": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); Engine.Run(0.5f); break;
             case "look": Console.Write(HostGame.Look()); break;
             case "quit": Application.Quit(); return false;
-            default: Console.WriteLine("commands: tap X Y | hold X Y S | swipe X1 Y1 X2 Y2 [S] | click NAME | type NAME TEXT | wait S | scene NAME | look | quit"); break;
+            default: Console.WriteLine("commands: tap X Y | hold X Y S | swipe X1 Y1 X2 Y2 [S] | click NAME | press LABEL | type NAME TEXT | wait S | scene NAME | look | quit"); break;
         }
         return true;
     }

@@ -178,6 +178,31 @@ public class BattleTests
         Assert.Equal(1, SaveManagerScript.Load<GetData>("GetData").saveKbn);
     }
 
+    // A run stopped after a gate resumes at the next start where the gate saved it: the floor (or after the boss gate,
+    // the boss floor) of the same layer, with the hero's HP and the layer's clear rate.
+    [Fact]
+    public void AStoppedRunResumesWhereTheGateSavedIt()
+    {
+        var dir = NewGame();
+        SaveManagerScript.Save("PrepareData", new PrepareScript.PrepareData { firstPlayKbn = 0 });
+        foreach (var (gate, scene) in new[] { ("NextFloorGate", "BattleScene"), ("BossGate", "BossScene") })
+        {
+            var hero = EnterFloor();
+            hero.chrParam.hp = 77;
+            DataManagerScript.Instance.dungeonData.layer[0] = 42;
+            hero.transform.position = GameObject.Find(gate).transform.position;
+            Assert.True(TestGame.RunUntil(() => hero == null, 5), "the gate " + gate + " did not lead on");
+            PlayerPrefs.Save();
+
+            TestGame.Start(dir);
+            TestGame.Tap(600, 300);
+            Assert.True(TestGame.RunUntil(() => TestGame.SceneIs(scene) && TestGame.Find("Player") != null, 60), "not resumed on " + scene);
+            Assert.Equal(1, DataManagerScript.Instance.userData.escapeLayer);
+            Assert.Equal(77, CommonManagerScript.Instance.hp);
+            Assert.Equal(42, DataManagerScript.Instance.dungeonData.layer[0]);
+        }
+    }
+
     [Fact]
     public void DeathShowsYouDiedThenTheResult()
     {

@@ -52,15 +52,9 @@ public class ShopTests
         Engine.Run(0.2f);
     }
 
-    static Button Labelled(string label)
-    {
-        return UnityEngine.Object.FindObjectsOfType<Button>()
-            .FirstOrDefault(b => b.GetComponentsInChildren<Text>().Any(t => t.text == label));
-    }
-
     static void ClickLabel(string label)
     {
-        var b = Labelled(label);
+        var b = HostGame.ButtonLabelled(label);
         Assert.True(b != null, "no button " + label + "\n" + Texts());
         Assert.True(b.Click(), label + " is off");
         Engine.Run(0.2f);
@@ -117,7 +111,7 @@ public class ShopTests
         OpenShop(SceneTable.TownToolStore);
         ClickLabel("設計図から作成");
         Assert.Equal("作成価格 500G", TextOf("MoneyText"));
-        Assert.NotNull(Labelled("賢者の護符"));
+        Assert.NotNull(HostGame.ButtonLabelled("賢者の護符"));
         Click("DecideButton");
         Assert.Equal("「賢者の護符を\n　作成しますか？」", TextOf("DetailText"));
         ClickLabel("はい");
@@ -151,7 +145,7 @@ public class ShopTests
 
         OpenShop(SceneTable.TownDarkStore);
         ClickLabel("遺品受取");
-        Assert.True(RunUntil(() => Labelled("竜の鱗など1種類") != null, 5));
+        Assert.True(RunUntil(() => HostGame.ButtonLabelled("竜の鱗など1種類") != null, 5));
         ClickLabel("竜の鱗など1種類");
         Assert.Equal("「遺品を受け取りますか？」", TextOf("DetailText"));
         ClickLabel("はい");
@@ -162,15 +156,15 @@ public class ShopTests
 
         OpenShop(SceneTable.TownSoulStore);
         Assert.Equal("所持 G:0\n所持SS:50", TextOf("SubText"));
-        ClickLabel("ドロップ率増加\n[Lv0]");
-        ClickLabel("50 SS\nで強化");
+        ClickLabel("ドロップ率増加 / [Lv0]");
+        ClickLabel("50 SS / で強化");
         Assert.Equal("「ドロップ率を\n　50SSで強化しますか？」", TextOf("DetailText"));
         ClickLabel("はい");
         Assert.True(RunUntil(() => ShowsText("ドロップ率を強化しました"), 5));
         Assert.Equal(1, Server(a => a.User.DROP_LV));
         Assert.Equal(0, Server(a => a.User.SOUL));
         OpenShop(SceneTable.TownSoulStore);
-        Assert.NotNull(Labelled("ドロップ率増加\n[Lv1]"));
+        Assert.NotNull(HostGame.ButtonLabelled("ドロップ率増加 / [Lv1]"));
     }
 
     [Fact]
@@ -179,7 +173,7 @@ public class ShopTests
         ToTown((s, a) => GameServerHost.AddMail(a.User.SEQ, "お詫び", "ソウル石をお送りします。", soul: 30));
         Assert.False(Find("MailCounter") != null);
         Click("MailButton");
-        Assert.True(RunUntil(() => Labelled("受け取る") != null && Find("BackButton").GetComponent<Button>().interactable, 5));
+        Assert.True(RunUntil(() => HostGame.ButtonLabelled("受け取る") != null && Find("BackButton").GetComponent<Button>().interactable, 5));
         Assert.Contains("ソウル石をお送りします。", Texts());
         Assert.Contains("ログインボーナス", Texts());
         Assert.Equal("2", Find("MailCounter").transform.Find("Text").GetComponent<Text>().text);
@@ -193,7 +187,7 @@ public class ShopTests
         Assert.Equal("1", Find("MailCounter").transform.Find("Text").GetComponent<Text>().text);
 
         Click("OkButton");
-        Assert.True(RunUntil(() => Shows("MailBox(Clone)") && Labelled("受け取る") != null, 5));
+        Assert.True(RunUntil(() => Shows("MailBox(Clone)") && HostGame.ButtonLabelled("受け取る") != null, 5));
         Assert.Single(UnityEngine.Object.FindObjectsOfType<MailRcvButtonScript>());
         ClickLabel("受け取る");
         Assert.True(RunUntil(() => Shows("MailRcvBox(Clone)"), 5));
@@ -302,14 +296,14 @@ public class ShopTests
         ClickLabel("ツインダガー");
         Click("DecideButton");
         Assert.Equal("「購入するにはゴールドが\n　足らないようですね。」", TextOf("DetailText"));
-        Assert.False(Labelled("はい").interactable);
+        Assert.False(HostGame.ButtonLabelled("はい").interactable);
         ClickLabel("いいえ");
         Click("BackButton");
 
         ClickLabel("設計図から作成");
         Click("DecideButton");
         Assert.Equal("「素材が不足していますね。」\n　魔石が1個不足", TextOf("DetailText"));
-        Assert.False(Labelled("はい").interactable);
+        Assert.False(HostGame.ButtonLabelled("はい").interactable);
         ClickLabel("いいえ");
         Click("BackButton");
 
@@ -317,7 +311,7 @@ public class ShopTests
         Assert.Equal("再鍛錬価格 10SS", TextOf("MoneyText"));
         Click("DecideButton");
         Assert.Equal("「再鍛錬するにはソウル石が\n　足らないようですね。」", TextOf("DetailText"));
-        Assert.False(Labelled("はい").interactable);
+        Assert.False(HostGame.ButtonLabelled("はい").interactable);
         for (int i = 0; i < 3; i++) Click("BackButton");
         Assert.Null(GameObject.FindGameObjectWithTag("Menu"));
 
@@ -325,14 +319,14 @@ public class ShopTests
         ClickLabel("ゴールド寄付");
         ClickLabel("1000G寄付");
         Assert.Equal("「寄付するにはゴールドが\n　足らないようですね。」", TextOf("DetailText"));
-        Assert.False(Labelled("はい").interactable);
+        Assert.False(HostGame.ButtonLabelled("はい").interactable);
         for (int i = 0; i < 3; i++) Click("BackButton");
 
         OpenShop(SceneTable.TownSoulStore);
-        ClickLabel("探索時間増加\n[Lv0]");
-        ClickLabel("50 SS\nで強化");
+        ClickLabel("探索時間増加 / [Lv0]");
+        ClickLabel("50 SS / で強化");
         Assert.Equal("「強化するにはソウル石が\n　足らないようですね。」", TextOf("DetailText"));
-        Assert.False(Labelled("はい").interactable);
+        Assert.False(HostGame.ButtonLabelled("はい").interactable);
         Assert.Equal(350, Server(a => a.User.GOLD));
         Assert.Equal(5, Server(a => a.User.SOUL));
     }

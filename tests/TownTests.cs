@@ -44,16 +44,9 @@ public class TownTests
 
     static Text MenuText(string child) { return GameObject.FindGameObjectWithTag("Menu").transform.Find(child).GetComponent<Text>(); }
 
-    // The active menu button whose label (child "Text", or "NameText" for list entries) reads so.
-    static Button ButtonLabelled(string label)
-    {
-        return UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy &&
-            b.transform.Cast<Transform>().Any(c => (c.name == "Text" || c.name == "NameText") && c.GetComponent<Text>().text == label));
-    }
-
     static void Press(string label)
     {
-        var b = ButtonLabelled(label);
+        var b = HostGame.ButtonLabelled(label);
         Assert.True(b != null, "no button " + label);
         Assert.True(b.Click(), label + " did not click");
         Engine.Run(0.2f);
@@ -62,7 +55,7 @@ public class TownTests
     static string[] Labels()
     {
         return GameObject.FindGameObjectsWithTag("MenuButton").Select(b => b.transform.Cast<Transform>()
-            .Where(c => c.name == "Text" || c.name == "NameText").Select(c => c.GetComponent<Text>().text).FirstOrDefault()).ToArray();
+            .Where(c => c.name == "Text" || c.name == "NameText").Select(c => HostGame.Shown(c.GetComponent<Text>().text)).FirstOrDefault()).ToArray();
     }
 
     // ---- J4 town ----
@@ -189,7 +182,7 @@ public class TownTests
         // the chest: the first four places cost 0 G
         TalkAt(SceneTable.TownInnStore);
         Press("チェストの拡張");
-        Press("0 G\nで拡張");
+        Press("0 G / で拡張");
         Press("はい");
         Assert.True(TestGame.RunUntil(() => GameObject.FindGameObjectWithTag("Menu") == null, 5));
         Assert.Equal(20, DataManagerScript.Instance.userData.storageNum);
@@ -198,7 +191,7 @@ public class TownTests
         // an event already seen plays while browsing
         TalkAt(SceneTable.TownInnStore);
         Press("イベント閲覧");
-        Press("イベントNo1\n魔王との戦い");
+        Press("イベントNo1 / 魔王との戦い");
         Assert.Equal("「イベントNo1\n　魔王との戦い\n　を閲覧しますか？」", MenuText("DetailText").text);
         Press("はい");
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 3));
@@ -260,7 +253,7 @@ public class TownTests
         EnterTown();
         TalkAt(SceneTable.TownCloset);
         Press("ソウルを宿す");
-        Assert.False(ButtonLabelled("勇者").interactable);   // the soul worn now
+        Assert.False(HostGame.ButtonLabelled("勇者").interactable);   // the soul worn now
         Press("剣士");
         Assert.StartsWith("剣士", MenuText("DetailText").text);
         Assert.Equal(CommonManagerScript.Instance.GetEquipDetailText(), MenuText("DetailText").text);

@@ -75,6 +75,7 @@ public class EndManager : MonoBehaviour {
 
 			GameObject companion = GameObject.Find("Companion(Clone)");
 			CompanionScript comScript = null;
+			DataManagerScript.Instance.getData.layer = DataManagerScript.Instance.userData.escapeLayer;
 			if (clearKbn == 0)
 			{
 				GameObject tawerBeam = Instantiate(Resources.Load("Prefabs/Etc/PurpleBeamUp") as GameObject);
