@@ -145,6 +145,25 @@ public class EnemyTests
                                             && ivan.chrParam.defRate == 1f, 2f), "Ivan not stunned and open");
     }
 
+    // the floor's factory spawns LizardMen while none is in the hero's view: each has its own stats, so a blow to one
+    // leaves the other's HP whole
+    [Fact]
+    public void TwoLizardMenOfOneFloorEachTakeOnlyTheirOwnHits()
+    {
+        var hero = Arena(false, 8);
+        GameObject.Find("EnemyActivator").SetActive(false);
+        Object.FindObjectOfType<EnemyFactory>().enabled = true;
+        Character[] lizards = null;
+        Assert.True(TestGame.RunUntil(() => (lizards = Object.FindObjectsOfType<LizardMan>()).Length >= 2, 60f), "no two LizardMen");
+        var hit = lizards[0];
+        Assert.True(TestGame.RunUntil(() =>
+        {
+            hit.Damage(hit.chrParam.SetDamage(hero.chrParam), Vector3.zero, hit.transform.position, 0, hero.gameObject);
+            return hit.chrParam.hp < hit.chrParam.maxHp;
+        }, 5f), "the blows missed");
+        Assert.Equal(lizards[1].chrParam.maxHp, lizards[1].chrParam.hp);
+    }
+
     // ---- the floor: the game started from its title, the master data as LoadObjScript reads it, a battle scene
     // from the scene table and the hero in it (the hero is a plain fighter here; Player has its own tests)
     static Character Arena(bool bossFloor, int layer = 40)

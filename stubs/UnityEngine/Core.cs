@@ -506,10 +506,26 @@ namespace UnityEngine
             {
                 if (f.IsInitOnly || f.DeclaringType == typeof(Component) || f.DeclaringType == typeof(MonoBehaviour)) continue;
                 if (f.DeclaringType == typeof(Transform) || f.DeclaringType == typeof(Behaviour)) { if (f.DeclaringType == typeof(Behaviour)) f.SetValue(dst, f.GetValue(src)); continue; }
-                // Unity copies serialized fields of scripts (public or [SerializeField], not [NonSerialized]); engine parts keep all state
-                if (!engine && (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.Name.Contains("k__BackingField"))) continue;
+                // engine parts keep all state; scripts only their serialized fields, the others keep the clone's initialisers
+                if (!engine && !Serialized(f)) continue;
                 f.SetValue(dst, CopyValue(f.GetValue(src), map, engine));
             }
+        }
+
+        // Unity serializes a script's fields that are public or [SerializeField], not [NonSerialized], of a type it
+        // serializes: primitives, enums, strings, structs, engine objects, [Serializable] classes, arrays and Lists of them
+        static bool Serialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null)
+                && !f.Name.Contains("k__BackingField") && Serialized(f.FieldType);
+        }
+
+        static bool Serialized(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || (t.IsSerializable && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t));
         }
 
         static object CopyValue(object v, Dictionary<object, object> map, bool engine)
@@ -536,14 +552,14 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in d) nd[e.Key] = e.Value;
                 return nd;
             }
-            if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && !(v is IEnumerable))
+            if (Serialized(t) && t.GetConstructor(Type.EmptyTypes) != null)
             {
                 var nv = Activator.CreateInstance(t);
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsInitOnly) f.SetValue(nv, CopyValue(f.GetValue(v), map, engine));
+                    if (engine ? !f.IsInitOnly : Serialized(f)) f.SetValue(nv, CopyValue(f.GetValue(v), map, engine));
                 return nv;
             }
-            return engine ? v : v;
+            return v;
         }
     }
 }
