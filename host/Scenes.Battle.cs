@@ -69,14 +69,21 @@ public static partial class SceneTable
         entrance.AddComponent<EntranceObjTutorialScript>();
         Gate("TutorialGate", TutorialGate, 1);
 
-        // the Eliminator shows its attack (ElimAtk on its Attack1 state spins it and fires ElimShoot_01..03)
+        // the Eliminator shows its attack (ElimAtk on its Attack1 state spins it and fires ElimShoot_01..03): the spin
+        // throws the shots of ElimShoot_01 all around it, 6 far, in a short burst that hits a body once (02 and 03 show)
         var elim = Obj("Eliminator", TutorialEliminator, "EnemyParent");
         elim.AddComponent<Rigidbody>();
         elim.AddComponent<SphereCollider>().radius = 1f;
         elim.AddComponent<Animator>().controllerName = "Eliminator";
         var model = Obj("ModelObject", elim.transform, "Model");
         Obj("eliminator", model.transform, "Enemy");
-        for (int i = 1; i <= 3; i++) Obj("ElimShoot_0" + i, model.transform).AddComponent<ParticleSystem>();
+        for (int i = 1; i <= 3; i++)
+        {
+            var shot = Obj("ElimShoot_0" + i, model.transform, i == 1 ? "EliminatorShot" : null).AddComponent<ParticleSystem>();
+            shot.playOnAwake = false;
+            shot.duration = 0.4f;
+            shot.radius = 6f;
+        }
         Obj("BlobShadowProjector", elim.transform);
         var search = Obj("searchObj", elim.transform);
         Trigger(search, 5f);

@@ -203,6 +203,17 @@ public class BattleTests
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("TutorialScene") && TestGame.Find("Player") != null, 10), "no tutorial");
         Engine.Run(0.2f);
 
+        // the Eliminator comes up and fires: a burst takes a fifth of the hero's max HP once; it keeps on the floor
+        var hero = TestGame.Find("Player").GetComponent<Player>();
+        var elim = TestGame.Find("Eliminator").transform;
+        int hp = hero.chrParam.hp;
+        float lowest = 0f;
+        bool Low() { lowest = Mathf.Min(lowest, elim.position.y); return false; }
+        Assert.True(TestGame.RunUntil(() => Low() || hero.chrParam.hp < hp, 20), "the Eliminator's shots did not hurt");
+        TestGame.RunUntil(Low, 2.5f);
+        Assert.Equal(hp - (int)(hero.chrParam.maxHp * 0.2f), hero.chrParam.hp);
+        Assert.True(lowest >= 0f, "the Eliminator sank to " + lowest);
+
         // leaving the start shows the signs; the gate at the far end closes the tutorial
         Stick(new Vector2(200, 300), new Vector2(200, 400), 0.8f);
         Assert.NotNull(TestGame.Find("TutorialMove"));

@@ -123,7 +123,8 @@ namespace UnityEngine
             touching.UnionWith(now);
         }
 
-        // velocity moves the body; with gravity it falls back to the ground (y = 0) and slows there (friction about 0.6 g)
+        // velocity moves the body; with gravity it falls back to the ground (y = 0), which holds it as the floor's collider
+        // does (a body on the ground moved down stays there), and slows there (friction about 0.6 g)
         static void Move(Rigidbody rb, float dt)
         {
             var t = rb.transform;
@@ -132,7 +133,7 @@ namespace UnityEngine
             if (rb.useGravity && airborne) v += gravity * dt;
             if (v == Vector3.zero) return;
             var p = t.position + v * dt;
-            if (rb.useGravity && airborne && p.y < 0 && t.position.y >= 0) { p.y = 0; v.y = 0; }
+            if (rb.useGravity && p.y < 0 && t.position.y >= 0) { p.y = 0; v.y = 0; }
             t.position = p;
             if (rb.useGravity && p.y <= 0.001f)
             {
