@@ -236,20 +236,22 @@ public class ShopTests
     [Fact]
     public void PurchasesArePaidOnlyWhenTheStorePays()
     {
-        // no src button calls Purchaser (the store's buttons were wired in the inspector): the test calls it as they do
+        // the soul store's buy buttons call Purchaser.BuySS1 / BuySS2 (their On Click entries in the prefab data)
         ToTown();
-        Purchaser.Instance.BuyProductID("ss1");
-        Engine.Run(0.2f);
+        OpenShop(SceneTable.TownSoulStore);
+        ClickLabel("ソウルストーン×80個");
         Assert.Equal("購入に失敗しました", TextOf("failText(Clone)"));
         Assert.Equal(50, Server(a => a.User.SOUL));
         Assert.Empty(Server(a => a.Purchases));
 
         StandInStore.PayNext("ss2");
-        Purchaser.Instance.BuyProductID("ss2");
+        OpenShop(SceneTable.TownSoulStore);
+        ClickLabel("ソウルストーン×330個");
         Assert.True(RunUntil(() => ShowsText("ソウルストーン×330個入手"), 5));
         Assert.Equal(380, Server(a => a.User.SOUL));
         Assert.Equal(380, DataManagerScript.Instance.userData.soul);
 
+        // nothing offers ad removal or the chest expansion (Purchaser has no Buy method for them): the test calls it
         StandInStore.PayNext("ad_remove");
         StandInStore.PayNext("expand_chest");
         Purchaser.Instance.BuyProductID("ad_remove");

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI (uGUI, namespace UnityEngine.UI), Canvas and RectTransformUtility: the components keep
 // their state (texts, colours, sprites, interactable, layout settings) and draw nothing. Button.Click() does what a
-// tap on the button does: it calls OnClick() on the scripts of the button's object, the way the inspector wires them.
+// tap on the button does: it calls OnClick() on the scripts of the button's object, the way the inspector wires them,
+// and the public method of a script on another object that its On Click entry names.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -88,23 +89,35 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        // The inspector's On Click entry for a public method of a script on another object (prefab data: "Button":
+        // {"clickTarget": "Purchaser", "clickScript": "Purchaser", "clickMethod": "BuySS1"}): the object is found by
+        // name when pressed, as Unity's scene reference points at that object of the scene.
+        public string clickTarget, clickScript, clickMethod;
+
         // A tap on the button: when it is interactable and its object active, calls OnClick() (public or not, no
-        // arguments) on every script of the button's GameObject. Returns whether it clicked.
+        // arguments) on every script of the button's GameObject, then the On Click entry. Returns whether it clicked.
         public bool Click()
         {
             if (destroyed || !interactable || !enabled || gameObject == null || !gameObject.activeInHierarchy) return false;
             foreach (var mb in GetComponents<MonoBehaviour>())
+                Call(mb, OnClickOf(mb.GetType()));
+            if (clickMethod != null)
             {
-                var m = OnClickOf(mb.GetType());
-                if (m == null || mb.destroyed) continue;
-                try
-                {
-                    var r = m.Invoke(mb, null);
-                    if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
-                }
-                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+                var target = GameObject.Find(clickTarget)?.GetComponent(clickScript) as MonoBehaviour;
+                Call(target, target?.GetType().GetMethod(clickMethod, Type.EmptyTypes));
             }
             return true;
+        }
+
+        static void Call(MonoBehaviour mb, MethodInfo m)
+        {
+            if (m == null || mb.destroyed) return;
+            try
+            {
+                var r = m.Invoke(mb, null);
+                if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
+            }
+            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
         }
 
         static readonly Dictionary<Type, MethodInfo> onClick = new Dictionary<Type, MethodInfo>();
