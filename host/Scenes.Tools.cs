@@ -1,5 +1,6 @@
 // Scene table: ToolScene, a small extra scene for the game's stand-alone test scripts that no scene of the game
-// loads (DBManagerScript, DownloadManagerScript, SetPasCallTestScript, MeshCombineTest, FadeInText, FadeOutText).
+// loads (DBManagerScript, DownloadManagerScript, SetPasCallTestScript, MeshCombineTest, FadeInText, FadeOutText), and
+// the effect scripts that no prefab the game loads fits (RotateSlashEffect, SpearRotateScript, ScrewScript).
 // Reached with the host command `scene ToolScene`.
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,11 @@ public static partial class SceneTable
         Obj("DownloadManager").AddComponent<DownloadManagerScript>();
         Obj("SetPasCallTest").AddComponent<SetPasCallTestScript>();
         MeshCombineTiles();
+        var slash = Obj("SlashEffect", new Vector3(0, 1, 0));
+        slash.AddComponent<Animator>().controllerName = "SlashEffect";
+        slash.AddComponent<RotateSlashEffect>();
+        Obj("SpearEffect", new Vector3(-3, 1, 0)).AddComponent<SpearRotateScript>();
+        Obj("ScrewEffect", new Vector3(3, 1, 0)).AddComponent<ScrewScript>();
 
         var panel = Canvas();
         UI("FadeInText", panel, "FADE IN").AddComponent<FadeInText>();

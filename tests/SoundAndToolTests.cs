@@ -80,14 +80,18 @@ public class SoundAndToolTests
     }
 
     // J24: the tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
-    // tiles and fade their texts; the effect prefabs spin, flap and end on their own. (The gates' portal and the town
-    // marker are checked on the way, in the music test.)
+    // tiles, fade their texts and spin or end their effects; the effect prefabs end on their own, the Demon King's
+    // wings flap. (The gates' portal and the town marker are checked on the way, in the music test.)
     [Fact]
     public void StandAloneScriptsDoWhatTheirCodeSays()
     {
         var dir = TestGame.Start();
         GameServerHost.Edit(s => s.Accounts.Add(new Account { User = new UserRow { SEQ = s.NextSeq(), ACCOUNT_CD = "tool01", NAME = "ツール", LV = 7 } }));
         SceneManager.LoadScene("ToolScene");
+        Assert.True(TestGame.RunUntil(() => TestGame.Find("SlashEffect") != null, 1f));
+        var slash = TestGame.Find("SlashEffect");
+        var spear = TestGame.Find("SpearEffect");
+        var screw = TestGame.Find("ScrewEffect");
         Assert.True(TestGame.RunUntil(() => Debug.Logged.Any(l => l.Contains("コード:tool01 名前:ツール 値:7"))
                                            && File.Exists(Path.Combine(dir, "test.txt")), 5f));
         Assert.Contains(Debug.Logged, l => l.Contains("download OK"));
@@ -110,17 +114,17 @@ public class SoundAndToolTests
         GameObject Make(string path) { return (GameObject)Object.Instantiate(Resources.Load(path)); }
         var death = Make("Prefabs/Effect/DeathEffect");
         var buff = Make("Prefabs/Effect/YellowBuff");
-        var slash = Make("Prefabs/Effect/SlashEffect");
-        var spear = Make("Prefabs/Effect/SpearEffect");
-        var screw = Make("Prefabs/Effect/ScrewEffect");
-        var wing = Make("Prefabs/Effect/MaouWing");
+        var wing = Make("Prefabs/Event/maou").transform.Find("wing");           // the winged Demon King (event 57)
+        float spearZ = spear.transform.eulerAngles.z, screwZ = screw.transform.eulerAngles.z;
+        Engine.Step();
+        Assert.Equal(345f, (spear.transform.eulerAngles.z - spearZ + 360f) % 360f, 1);   // -15 degrees a frame
+        Assert.Equal(10f, (screw.transform.eulerAngles.z - screwZ + 360f) % 360f, 1);     // +10 degrees a frame
         Engine.Run(0.2f);
-        Assert.True(spear.transform.eulerAngles.z > 200f);                     // -15 degrees a frame
-        Assert.InRange(screw.transform.eulerAngles.z, 50f, 100f);                // +10 degrees a frame
-        Assert.NotEqual(0f, wing.transform.Find("L1").localEulerAngles.y);
-        Assert.NotEqual(0f, wing.transform.Find("R1").localEulerAngles.y);
-        Assert.True(death && buff && slash);
-        Assert.True(TestGame.RunUntil(() => !death && !buff && !slash, 3f));   // particles / animation over
+        Assert.NotEqual(0f, wing.Find("L1").localEulerAngles.y);
+        Assert.NotEqual(0f, wing.Find("R1").localEulerAngles.y);
+        Assert.True(death && buff);
+        Assert.True(TestGame.RunUntil(() => !death && !buff, 3f));   // particles over
+        Assert.False(slash);                                          // its animation over
         Assert.True(spear && screw && wing);                          // looping ones stay
     }
 }

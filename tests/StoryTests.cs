@@ -48,6 +48,7 @@ public class StoryTests
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 30), "no pre-boss event after the restart");
         Assert.Equal(32, CommonManagerScript.Instance.eventNo);
         Assert.True(TestGame.RunUntil(() => TestGame.Texts().Contains("よく来たな"), 10));
+        Assert.Equal(-16f, TestGame.Find("boy1(Clone)").transform.position.z, 1);   // the hero has run to James
         TestGame.Click("SkipButton");
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("BossScene"), 5));
         Assert.Equal(1, SaveManagerScript.Load<RecordData>("RecordData").preBossEventKbn);
@@ -69,7 +70,7 @@ public class StoryTests
         Registered();
         CommonManagerScript.Instance.browsingFlg = false;
         DataManagerScript.Instance.recData.preBossEventKbn = 0;
-        int layer = DataManagerScript.Instance.userData.eventLayer;
+        int layer = DataManagerScript.Instance.userData.eventLayer, logged = Debug.Logged.Count;
         Play(no);
         Assert.True(GameObject.Find("EventManager").GetComponent("Event" + no.ToString("0000")) != null, "no script for " + no);
         int next = NextEvent.ContainsKey(no) ? NextEvent[no] : no >= 58 && no <= 74 ? no + 1 : 0;
@@ -113,6 +114,7 @@ public class StoryTests
             Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("MainScene"), 5));
         }
         else Assert.Fail("no ending known for event " + no);
+        Assert.DoesNotContain(Debug.Logged.Skip(logged), l => l.StartsWith("Exception"));   // its actors' moves included
     }
 
     // SkipButton: a tap on it does not advance a line (CommonManagerScript.IsEventButton); clicked, it ends the event
