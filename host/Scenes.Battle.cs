@@ -50,8 +50,10 @@ public static partial class SceneTable
         Trigger(entrance, 4f);
         entrance.AddComponent<EntranceObjScript>();
         floor.escapeObj = Gate("EscapeGate", BossGoal, 1);
+        // GoalObj shuts the exit in: a solid body around it (the hero stays 2.9 off the gate) until it is hidden
         var goal = Obj("GoalObj", BossGoal - new Vector3(0f, 0f, 4f));
         goal.AddComponent<MeshRenderer>();
+        goal.AddComponent<SphereCollider>().radius = 6f;
     }
 
     static void TutorialScene()

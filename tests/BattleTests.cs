@@ -63,10 +63,10 @@ public class BattleTests
         var hero = EnterFloor();
         Assert.Equal(hero.chrParam.maxHp, hero.chrParam.hp);
 
-        // the left stick pushed up: the stick shows and the hero runs forward
-        var z0 = hero.transform.position.z;
-        Stick(new Vector2(200, 300), new Vector2(200, 400), 0.5f, () => Assert.NotNull(TestGame.Find("Controller2")));
-        Assert.True(hero.transform.position.z > z0 + 2f, "hero did not run: " + hero.transform.position);
+        // the left stick pushed left (the barrel stands ahead): the stick shows and the hero runs left
+        var x0 = hero.transform.position.x;
+        Stick(new Vector2(200, 300), new Vector2(100, 300), 0.5f, () => Assert.NotNull(TestGame.Find("Controller2")));
+        Assert.True(hero.transform.position.x < x0 - 2f, "hero did not run: " + hero.transform.position);
         Assert.Null(TestGame.Find("Controller1"));
 
         // an enemy closes in; taps on the right attack until it is hurt, and its damage number shows

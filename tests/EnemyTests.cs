@@ -75,6 +75,48 @@ public class EnemyTests
         Assert.Null(GameObject.Find("GoalObj"));
     }
 
+    // The boss floor's exit stays shut behind GoalObj while the boss lives. On floor 40 the Demon King's first form
+    // falls into event 57 and the boss floor again with the second form; once that one falls, the hero walks out to
+    // the result, which goes on to the ending (event 58).
+    [Fact]
+    public void DemonKingsTwoFormsShutTheExitUntilTheLastFalls()
+    {
+        var hero = Arena(true, 40);
+        Kill(EnterTheBossRoom("maouBoss", hero).GetComponent<Character>(), hero);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 3), "no event after the first form");
+        Assert.Equal(57, CommonManagerScript.Instance.eventNo);
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("BossScene") && GameObject.Find("Player") != null, 30), "no second fight");
+        Engine.Run(0.2f);
+        hero = GameObject.Find("Player").GetComponent<Character>();
+        hero.chrParam.hp = hero.chrParam.maxHp = 100000;
+        hero.transform.position = new Vector3(-26.4f, 0f, -10f);
+        GameObject maou2 = null;
+        Assert.True(TestGame.RunUntil(() => (maou2 = GameObject.Find("maouBoss2(Clone)")) != null, 1), "no second form");
+
+        Assert.False(WalkOut(hero, 6f), "walked out past a living boss");
+        Kill(maou2.GetComponent<Character>(), hero);
+        Assert.True(WalkOut(hero, 10f), "no way out after the boss fell");
+        Engine.Step();
+        Assert.True(TestGame.RunUntil(() => GameObject.Find("ResultInit").GetComponent<ResultInitScript>().updateCompFlg, 10));
+        Engine.Run(4f);
+        TestGame.Click("BackButton");
+        Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("EventScene"), 5));
+        Assert.Equal(58, CommonManagerScript.Instance.eventNo);
+    }
+
+    // the hero runs straight at the boss floor's exit (its rigidbody, as the stick drives it) until the result
+    static bool WalkOut(Character hero, float seconds)
+    {
+        var exit = GameObject.Find("EscapeGate").transform.position;
+        return TestGame.RunUntil(() =>
+        {
+            var d = hero ? exit - hero.transform.position : Vector3.zero;
+            d.y = 0;
+            if (hero) hero.GetComponent<Rigidbody>().velocity = d.normalized * 7.5f;
+            return TestGame.SceneIs("ResultScene");
+        }, seconds);
+    }
+
     // these keep still or away until the hero comes up to them: the mimic sits as a chest, China keeps 10-12 m off,
     // Lisa 14-16 m (her blow throws particles tagged LisaShot that the hero takes in OnParticleCollision)
     [Theory]

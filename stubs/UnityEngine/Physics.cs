@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: every Collider is a sphere around its object (size from its scale); overlapping
 // enabled colliders get OnTriggerEnter/Stay/Exit on both objects' scripts each frame; Rigidbody.velocity moves its
-// object; Physics.Raycast hits the ground plane y = 0 and colliders; tagged particle systems send OnParticleCollision.
+// object, and a non-trigger collider without a rigidbody stops it; Physics.Raycast hits the ground plane y = 0 and
+// colliders; tagged particle systems send OnParticleCollision.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,6 +94,9 @@ namespace UnityEngine
         {
             foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
                 if (!rb.isKinematic && !rb.destroyed) Move(rb, dt);
+            var solids = Live().Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
+            foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+                if (!rb.isKinematic && !rb.destroyed) Block(rb, solids);
 
             var cols = Live().ToList();
             var now = new HashSet<(Collider, Collider)>();
@@ -141,6 +145,24 @@ namespace UnityEngine
                 v = new Vector3(flat.x, v.y, flat.z);
             }
             rb.velocity = v / (1f + rb.drag * dt);
+        }
+
+        // solid colliders, plainly: a body's own non-trigger collider does not pass a non-trigger collider that has no
+        // rigidbody (a wall, a barrel, a closed door); it is put back beside it on the ground and loses its speed into it
+        static void Block(Rigidbody rb, List<Collider> solids)
+        {
+            foreach (var body in rb.gameObject.components.OfType<Collider>().Where(c => !c.isTrigger && c.enabled && !c.destroyed).ToList())
+                foreach (var s in solids)
+                {
+                    var d = body.WorldCenter - s.WorldCenter;
+                    float r = body.Radius + s.Radius, h2 = r * r - d.y * d.y;
+                    var flat = new Vector3(d.x, 0, d.z);
+                    if (d.magnitude >= r || h2 <= 0 || flat == Vector3.zero) continue;
+                    var n = flat.normalized;
+                    rb.transform.position += n * ((float)Math.Sqrt(h2) - flat.magnitude);
+                    float into = Vector3.Dot(rb.velocity, n);
+                    if (into < 0) rb.velocity -= n * into;
+                }
         }
 
         // particle collisions, plainly: a playing particle system on a tagged object whose particles' reach overlaps a

@@ -68,5 +68,17 @@ public class Human : Character
 
         //敵消滅
         Destroy(this.gameObject);
+
+        //魔王(第一形態)：イベント57の後に第二形態とのボス戦
+        if (maouFlg)
+        {
+            CommonManagerScript.Instance.maouScdFlg = true;
+            CommonManagerScript.Instance.eventNo = 57;
+            CommonManagerScript.Instance.eventMapNo = 13;
+            Fade.Instance.FadeIn(1.0f, () => {
+                BGMManagerScript.Instance.StopBGM();
+                UnityEngine.SceneManagement.SceneManager.LoadScene("EventScene");
+            });
+        }
     }
 }
