@@ -92,11 +92,9 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
-                if (!rb.isKinematic && !rb.destroyed) Move(rb, dt);
             var solids = Live().Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
             foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
-                if (!rb.isKinematic && !rb.destroyed) Block(rb, solids);
+                if (!rb.isKinematic && !rb.destroyed) { Move(rb, dt); Block(rb, solids); }
 
             var cols = Live().ToList();
             var now = new HashSet<(Collider, Collider)>();
