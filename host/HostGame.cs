@@ -26,16 +26,21 @@ public static class HostGame
             ?? Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
-    // The active button whose label (the text of its child "Text", or "NameText" for list entries) reads so, written
-    // as Look prints it.
+    // The active button whose label reads so.
     public static Button ButtonLabelled(string label)
     {
-        return Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy &&
-            b.transform.Cast<Transform>().Any(c => (c.name == "Text" || c.name == "NameText") && Shown(c.GetComponent<Text>().text) == label));
+        return Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && LabelOf(b) == label);
+    }
+
+    // A button's label: the text of its child "Text", or "NameText" for list entries, written as Look prints it.
+    public static string LabelOf(Component button)
+    {
+        return button.transform.Cast<Transform>().Where(c => c.name == "Text" || c.name == "NameText")
+            .Select(c => Shown(c.GetComponent<Text>().text)).FirstOrDefault();
     }
 
     // A text as Look prints it: a line break written " / ".
-    public static string Shown(string text) { return text.Replace("\n", " / "); }
+    static string Shown(string text) { return text.Replace("\n", " / "); }
 
     // The scene: active objects and the texts on screen.
     public static string Look()

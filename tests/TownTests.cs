@@ -54,8 +54,7 @@ public class TownTests
 
     static string[] Labels()
     {
-        return GameObject.FindGameObjectsWithTag("MenuButton").Select(b => b.transform.Cast<Transform>()
-            .Where(c => c.name == "Text" || c.name == "NameText").Select(c => HostGame.Shown(c.GetComponent<Text>().text)).FirstOrDefault()).ToArray();
+        return GameObject.FindGameObjectsWithTag("MenuButton").Select(b => HostGame.LabelOf(b.transform)).ToArray();
     }
 
     // ---- J4 town ----
