@@ -75,6 +75,21 @@ public class EnemyTests
         Assert.Null(GameObject.Find("GoalObj"));
     }
 
+    // Floor 1's boss, a slime twice the size, leaps at the hero standing still and comes back down to him before it
+    // leaps again, so his blows reach it: no leap starts from the air, above his reach.
+    [Fact]
+    public void FloorOneBossSlimeComesBackDownWithinReachBetweenItsLeaps()
+    {
+        var hero = Arena(true, 1);
+        DataManagerScript.Instance.masterData.enemyMaster.RemoveAll(m => m.fileName != "Slime");
+        var slime = EnterTheBossRoom("Slime", hero).GetComponent<SlimeScript>();
+        var heights = new List<float>();
+        for (float end = Time.time + 30f; Time.time < end; Engine.Step())
+            if (slime.atkKbn == 1) heights.Add(slime.transform.position.y - hero.transform.position.y);
+        Assert.True(heights.Count >= 4, "the slime leapt " + heights.Count + " times");
+        Assert.All(heights, h => Assert.True(h < 1.5f, "a leap started " + h + " above the hero"));
+    }
+
     // The boss floor's exit stays shut behind GoalObj while the boss lives. On floor 40 the Demon King's first form
     // falls into event 57 and the boss floor again with the second form; once that one falls, the hero walks out to
     // the result, which goes on to the ending (event 58).

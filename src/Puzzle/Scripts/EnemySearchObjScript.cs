@@ -19,7 +19,9 @@ public class EnemySearchObjScript : MonoBehaviour
         if (c.gameObject.tag == "PlayerParent" || c.gameObject.tag == "CompanionParent")
         {
             // (a mimic sits as a chest, atkKbn -1, until the hero comes: then it wakes and leaps)
-            if (pc.atkKbn <= 0 && !pc.chrParam.backFlg && pc.chrParam.hp > 0 && pc.modelObject.activeSelf)
+            // (an enemy still in the air after a leap comes down to the hero first, and only then leaps again)
+            if (pc.atkKbn <= 0 && !pc.chrParam.backFlg && pc.chrParam.hp > 0 && pc.modelObject.activeSelf
+                && pc.transform.position.y - c.transform.position.y < 1f)
             {
                 if (pc.GetAnim() != null)
                 {
