@@ -27,6 +27,7 @@ public static partial class SceneTable
         bgm.AddComponent<BGMManagerScript>();
         Obj("SceneManager").AddComponent<SceneManagerScript>();
         var fade = UI("Fade", null);
+        fade.AddComponent<Canvas>();
         fade.AddComponent<FadeImage>();
         fade.AddComponent<Fade>();
         Obj("AdMobManager").AddComponent<AdMobManagerScript>();
