@@ -92,7 +92,7 @@ public class PrepareScript : MonoBehaviour
             form.AddField("version",   data_temp.version);
 
             // WWWにURLとフォームを渡してPOST通信開始
-            WWW result = new WWW(string.Format("http://game-api.example/php/inhale/{0}/check_version2.php"
+            WWW result = new WWW(string.Format("https://game-api.example/php/inhale/{0}/check_version2.php"
                 , CommonManagerScript.Instance.GetSqlVersion), form.data);
 
             // POSTの終了を待つ
