@@ -204,6 +204,8 @@ public class StoryTests
     {
         Registered();
         AfterRun(escaped: true, boss: false, layer: 3);
+        DataManagerScript.Instance.getData.itemList.Add(new Item { type = 6, seq = 1, num = 1, name = "HPの魂" });
+        DataManagerScript.Instance.getData.itemList.Add(new Item { type = 6, seq = 2, num = 1, name = "SPの魂" });
         int weapons = WeaponRows();
         SceneManager.LoadScene("ResultScene");
         var init = RunResult();
@@ -223,6 +225,8 @@ public class StoryTests
         Assert.Equal(weapons + 1, WeaponRows());
         Assert.Equal(WeaponRows(), DataManagerScript.Instance.weaponData.Count);
         Assert.Equal(3, DataManagerScript.Instance.userData.lv);
+        var items = DataManagerScript.Instance.itemData;   // the two new kinds: each its own number
+        Assert.Equal(items.Count, items.Select(i => i.seq).Distinct().Count());
 
         TestGame.Click("BackButton");
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("MainScene"), 5));

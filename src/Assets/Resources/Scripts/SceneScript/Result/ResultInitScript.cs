@@ -362,6 +362,7 @@ public class ResultInitScript : MonoBehaviour
                     {
                         sortNo = DataManagerScript.Instance.itemData.Max(m => m.seq);
                     }
+                    sortNo = Mathf.Max(sortNo, itemList.Count > 0 ? itemList.Max(m => m.seq) : 0);
                     item.seq = sortNo + 1;
                     item.itemType = output.type;
                     item.itemSeq = output.seq;
@@ -389,6 +390,7 @@ public class ResultInitScript : MonoBehaviour
         else
         {
             Debug.Log(result.text + result.error.ToString());
+            CommonManagerScript.Instance.connectErrFunc(result.text);
         }
     }
 	private IEnumerator GetWeaponData()
