@@ -315,7 +315,7 @@ public class DonateMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW(@"http://game.example/php/inhale/" + CommonManagerScript.Instance.GetSqlVersion + "/donate_gold.php", form.data);
 		yield return result;
 		
-		if ( result.text.Length < 3 || (result.error == null && result.text.Substring (0, 3) != "ERR")) {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("寄付完了");
 
 			//テキスト表示
@@ -365,7 +365,7 @@ public class DonateMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW(@"http://game.example/php/inhale/" + CommonManagerScript.Instance.GetSqlVersion + "/get_remains.php", form.data);
 		yield return result;
 
-		if ( result.text.Length < 3 || (result.error == null && result.text.Substring (0, 3) != "ERR")) {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品一覧取得完了");
 			
 			GameObject canvasObj = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
@@ -407,7 +407,7 @@ public class DonateMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW(@"http://game.example/php/inhale/" + CommonManagerScript.Instance.GetSqlVersion + "/get_rcv_remains.php", form.data);
 		yield return result;
 		
-		if ( result.text.Length < 3 || (result.error == null && result.text.Substring (0, 3) != "ERR")) {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品受取対象取得完了");
 			//JSONで記載したデータを取得する〜
 			JsonData datas = JsonMapper.ToObject(result.text);
@@ -429,7 +429,7 @@ public class DonateMenuControllerScript : MenuControllerScript {
 		//遺品受取処理の発行
 		WWW result2 = new WWW(@"http://game.example/php/inhale/" + CommonManagerScript.Instance.GetSqlVersion + "/rcv_remains.php", form2.data);
 		yield return result2;
-		if ( result2.text.Length < 3 || (result2.error == null && result2.text.Substring (0, 3) != "ERR")) {
+		if (result2.error == null && (result2.text.Length < 3 || result2.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品受取完了");
 			//所持アイテム情報を初期化してから取得しなおす
 			DataManagerScript.Instance.itemData.Clear ();
