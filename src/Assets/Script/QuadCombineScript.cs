@@ -31,7 +31,7 @@ public class QuadCombineScript : MonoBehaviour {
             foreach (var child in allChildren) {
                 var mesh = child.GetComponent<MeshFilter>().sharedMesh;
                 triangles.AddRange(mesh.GetIndices(0).Select(index => index + vertices.Count));
-                vertices.AddRange(mesh.vertices.Select(vertex => child.transform.localToWorldMatrix.MultiplyVector(vertex)));
+                vertices.AddRange(mesh.vertices.Select(vertex => child.transform.localToWorldMatrix.MultiplyPoint3x4(vertex)));
                 uvs.AddRange(mesh.uv);
             }
 
