@@ -112,7 +112,7 @@ public class BGMManagerScript : MonoBehaviour
 		}
             
 		//既に同じ物を再生してた場合は何もしない
-		if (audioSource.clip == dungeon1BGM) {
+		if (audioSource.clip == dungeon1BGM && audioSource.isPlaying) {
 			return;
 		}
 
@@ -131,7 +131,7 @@ public class BGMManagerScript : MonoBehaviour
 		}
 
 		//既に同じ物を再生してた場合は何もしない
-		if (audioSource.clip == dungeon2BGM) {
+		if (audioSource.clip == dungeon2BGM && audioSource.isPlaying) {
 			return;
 		}
 
@@ -150,7 +150,7 @@ public class BGMManagerScript : MonoBehaviour
 		}
 
 		//既に同じ物を再生してた場合は何もしない
-		if (audioSource.clip == dungeon3BGM) {
+		if (audioSource.clip == dungeon3BGM && audioSource.isPlaying) {
 			return;
 		}
 
@@ -169,7 +169,7 @@ public class BGMManagerScript : MonoBehaviour
 		}
 
 		//既に同じ物を再生してた場合は何もしない
-		if (audioSource.clip == dungeon4BGM) {
+		if (audioSource.clip == dungeon4BGM && audioSource.isPlaying) {
 			return;
 		}
 
