@@ -151,12 +151,15 @@ public class ChinaScript : Human {
 		{
             if (moveFlg)
             {
-                if ((playerObj.transform.position - transform.position).magnitude < 10)
+                bool backing = chrParam.backFlg || !modelObject.activeSelf;
+                Vector3 targetPos = backing ? initPos : (targetKbn == 0 ? playerObj.transform.position : cmpObj.transform.position);
+                float targetDist = (targetPos - transform.position).magnitude;
+                if (!backing && targetDist < 10)
                 {
                     anim.SetBool("Run", true);
                     rb.velocity = transform.forward * -3;
                 }
-                else if ((playerObj.transform.position - transform.position).magnitude > 12)
+                else if (backing || targetDist > 12)
                 {
                     anim.SetBool("Run", true);
                     rb.velocity = transform.forward * (4);
