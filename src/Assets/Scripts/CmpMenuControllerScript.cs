@@ -308,6 +308,7 @@ public class CmpMenuControllerScript : MenuControllerScript
 						   where wm.seq == DataManagerScript.Instance.comData[cmpScript.comIdx].wepData.weaponSeq
 						   select new {wd = DataManagerScript.Instance.comData[cmpScript.comIdx].wepData, wm};
 				var weapon = weaponData.SingleOrDefault();
+				if (weapon != null) {
 				
 				GameObject weaponObj = Instantiate (Resources.Load ("Prefabs/Menu/Button/WideStatusNode") as GameObject);
 				weaponObj.transform.FindChild ("Image").gameObject.GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprite/" + weapon.wm.fileName);
@@ -315,6 +316,7 @@ public class CmpMenuControllerScript : MenuControllerScript
 				weaponObj.transform.FindChild ("ParamText").gameObject.GetComponent<Text> ().text = CommonManagerScript.Instance.GetWeaponParamText (weapon.wd) + "\n" + CommonManagerScript.Instance.GetSkillName (weapon.wd.weaponType, weapon.wd.equipSkill1) + "(↑)\n" + CommonManagerScript.Instance.GetSkillName (weapon.wd.weaponType, weapon.wd.equipSkill2) + "(↓)";
 				weaponObj.transform.FindChild ("NameText").gameObject.GetComponent<Text> ().color = CommonManagerScript.Instance.GetRareColor (weapon.wd.rare);
 				weaponObj.transform.SetParent (obj1.transform,false);
+				}
 
 				//装身具1状態
 				if (DataManagerScript.Instance.comData [cmpScript.comIdx].acc1Data.accSeq != 0) {
