@@ -104,7 +104,7 @@ public class Player : Human
         }
         var weapon = DataManagerScript.Instance.weaponData
             .Join(DataManagerScript.Instance.masterData.weaponMaster, wd => wd.weaponSeq, wm => wm.seq, (wd, wm) => new { wd, wm })
-            .Where(a => a.wd.seq == soul.sd.weaponSeq)
+            .Where(a => soul != null && a.wd.seq == soul.sd.weaponSeq)
             .OrderBy(a => a.wd.sortNo).Select(a => new { a.wd, a.wm })
             .SingleOrDefault();
         int subIndex = 0;
@@ -573,7 +573,11 @@ public class Player : Human
                     }
                 }
             }
-            if (st.fullPathHash == Animator.StringToHash("Base Layer.Attack1"))
+            if (atkCollider1 == null || atkCollider2 == null || atkCollider3 == null)
+            {
+                //武器が無い時は攻撃判定なし
+            }
+            else if (st.fullPathHash == Animator.StringToHash("Base Layer.Attack1"))
             {
                 atkCollider1.enabled = true;
                 if (atkCollider4 != null)
@@ -683,7 +687,7 @@ public class Player : Human
             }
             else if (st.fullPathHash == Animator.StringToHash("Base Layer.Cast"))
             {
-                if(st.fullPathHash != Animator.StringToHash("Base Layer.Down") && st.fullPathHash != Animator.StringToHash("Base Layer.Death"))
+                if(targetObj != null && st.fullPathHash != Animator.StringToHash("Base Layer.Down") && st.fullPathHash != Animator.StringToHash("Base Layer.Death"))
                 {
                     float angle = GetAim(new Vector2(this.transform.position.z, this.transform.position.x), new Vector2(targetObj.transform.position.z, targetObj.transform.position.x));
                     this.transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(0, angle, 0), Time.deltaTime * 10);
