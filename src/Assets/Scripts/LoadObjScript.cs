@@ -133,6 +133,7 @@ public class LoadObjScript : MonoBehaviour {
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.Log(www.error);
+            text.text = www.error;
             yield break;
         }
 
