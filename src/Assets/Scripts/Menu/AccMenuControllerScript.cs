@@ -324,7 +324,7 @@ public class AccMenuControllerScript : MenuControllerScript {
 			}
 			
 			decideButtonObj.transform.FindChild("Text").GetComponent<Text>().text = "再鍛錬";
-			moneyObj.GetComponent<Text>().text = "再鍛錬価格 "+GetReforgeValue(accData[0].rare)+"SS";
+			moneyObj.GetComponent<Text>().text = "再鍛錬価格 "+(accData.Count > 0 ? GetReforgeValue(accData[0].rare) : 0)+"SS";
 			
 			moneyObj.SetActive(true);
 			decideButtonObj.SetActive(true);
@@ -353,7 +353,7 @@ public class AccMenuControllerScript : MenuControllerScript {
 		case MenuType.sell:
 			sellMoney = 0;
 
-			Button button = GameObject.FindGameObjectsWithTag("MenuButton")[idx].GetComponent<Button>();
+			Button button = GameObject.FindGameObjectsWithTag("MenuButton").First(o => o.GetComponent<Step2ButtonScript>().idx == idx).GetComponent<Button>();
 
 			if(sellIdx[idx]){
 				Debug.Log("売却解除");
@@ -630,10 +630,12 @@ public class AccMenuControllerScript : MenuControllerScript {
 			}
 			break;
 		case MenuType.create:
-			step4(createIdx);
+			if(createIdx >= 0 && createIdx < itemMaster.Count)
+				step4(createIdx);
 			break;
 		case MenuType.reforge:
-			step4(reforgeIdx);
+			if(reforgeIdx >= 0 && reforgeIdx < accData.Count)
+				step4(reforgeIdx);
 			break;
 		}
 	}
