@@ -213,6 +213,11 @@ public class ShopTests
         string hash = Sha256("secret1");
         Assert.Equal(hash, Server(a => a.User.PASSWORD));
         Assert.Equal(hash, SaveManagerScript.Load<AccountData>("AccountData").password);
+        // opened again, the box holds no password: Register alone leaves the one set
+        Click("OptionButton");
+        Click("RegisterButton");
+        Assert.Equal(hash, Server(a => a.User.PASSWORD));
+        Click("OptionButton");
 
         // the box has no frame-rate or volume controls in src: the test sets the values as they would
         Click("OptionButton");

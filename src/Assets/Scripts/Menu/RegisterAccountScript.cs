@@ -13,7 +13,7 @@ public class RegisterAccountScript : MonoBehaviour {
 
 	void Start () {
         GameObject.Find("IDText").GetComponent<Text>().text = "ID   ：　" + DataManagerScript.Instance.userData.accountCd;
-        GameObject.Find("InputPass").GetComponent<InputField>().text = DataManagerScript.Instance.userData.password;
+        GameObject.Find("InputPass").GetComponent<InputField>().text = string.Empty;
 	}
 
 	void Update () {
@@ -51,7 +51,7 @@ public class RegisterAccountScript : MonoBehaviour {
             GameObject.Find("InputID").GetComponent<InputField>().interactable = true;          
             GameObject.Find("InputPass").GetComponent<InputField>().interactable = true;
             GameObject.Find("ErrText").GetComponent<Text>().text = "既に存在するIDです。";
-        }else if(result.text.Length < 3 || result.error == null && result.text.Substring(0,3) != "ERR"){
+        }else if(result.error == null && (result.text.Length < 3 || result.text.Substring(0,3) != "ERR")){
             JsonData jsonObj = JsonMapper.ToObject(result.text);
 
             UserData userData = DataManagerScript.Instance.userData;
