@@ -102,7 +102,7 @@ public class SoundAndToolTests
 
         var combined = GameObject.Find("MeshCombineTest");
         Assert.Equal(6 * 4, combined.GetComponent<MeshFilter>().mesh.vertexCount);
-        Assert.Null(TestGame.Find("Tiles1"));
+        Assert.Null(TestGame.Find("Tile1_1"));   // the combined tiles are hidden
 
         var fadeIn = TestGame.Find("FadeInText").GetComponent<Text>();
         var fadeOut = TestGame.Find("FadeOutText").GetComponent<Text>();

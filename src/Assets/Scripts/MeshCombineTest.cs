@@ -33,7 +33,6 @@ public class MeshCombineTest : MonoBehaviour {
 			tileSize = list[0].GetComponent<Renderer>().material.mainTexture.width;
 			textureSize = GetTextureSize(list);
 			atlasSize = textureSize * tileSize;
-			atlasSize = 2048;
 			newTex = new Texture2D(atlasSize, atlasSize, textureFormat, useMipMaps);
 
 			//一つ一つのテクスチャをアトラスに張り付けている
@@ -95,8 +94,10 @@ public class MeshCombineTest : MonoBehaviour {
 				transform.GetComponent<MeshFilter>().mesh.CombineMeshes(combine);
 				transform.gameObject.GetComponent<Renderer>().material = replacementMaterial;
 				transform.gameObject.SetActive(true);
-				foreach (Transform t in transform) {
-					t.gameObject.SetActive(false);
+				for (int i = 0; i < list.Count; i++) {
+					if(list[i].isStatic){
+						list[i].SetActive(false);
+					}
 				}
 			}
 		}
