@@ -72,7 +72,7 @@ public class QuestMenuButtonScript : MonoBehaviour {
 
                 GameObject sub4 = Instantiate(prefab);
                 sub4.GetComponent<QuestButtonScript>().questType = questType;
-                sub4.GetComponent<QuestButtonScript>().questNo = 3;
+                sub4.GetComponent<QuestButtonScript>().questNo = 4;
                 GameObject text4 = sub4.transform.FindChild("Text").gameObject;
                 text4.GetComponent<Text>().text = "依頼人:？？？\n種類:防衛\n対象:地質調査機器\n場所:7層付近\n報酬:銀行石×10";
                 sub4.transform.SetParent(content.transform,false);
