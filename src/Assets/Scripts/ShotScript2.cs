@@ -22,9 +22,12 @@ public class ShotScript2 : MonoBehaviour {
     // Use this for initialization
     void Start()
     {
-        this.playerObj = GameObject.FindGameObjectWithTag(targetTag).transform.FindChild("ModelObject").gameObject;
+        GameObject targetObj = GameObject.FindGameObjectWithTag(targetTag);
+        if (targetObj != null) {
+            this.playerObj = targetObj.transform.FindChild("ModelObject").gameObject;
 
-        this.gameObject.transform.LookAt(this.playerObj.transform);
+            this.gameObject.transform.LookAt(this.playerObj.transform);
+        }
         startTime = Time.timeSinceLevelLoad;
 
         cameraObject = GameObject.Find("ParentCameraObject");
