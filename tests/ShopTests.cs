@@ -102,6 +102,16 @@ public class ShopTests
         Assert.Null(GameObject.FindGameObjectWithTag("Menu"));
         OpenShop(SceneTable.TownBlacksmith);
         Assert.Equal("所持 G:700\n所持SS:50", TextOf("SubText"));
+
+        // the connection drops during a buy: the error box, and nothing is bought
+        ClickLabel("装備の購入");
+        Click("DecideButton");
+        Engine.ServerUrl = "http://127.0.0.1:9";   // nothing listens there
+        ClickLabel("はい");
+        Assert.True(RunUntil(() => Shows("ErrorBox(Clone)"), 5));
+        Assert.StartsWith("通信エラー", TextOf("ErrorText"));
+        Assert.Equal(700, DataManagerScript.Instance.userData.gold);
+        Assert.Equal(3, DataManagerScript.Instance.weaponData.Count);
     }
 
     [Fact]

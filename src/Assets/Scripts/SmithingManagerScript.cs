@@ -375,7 +375,7 @@ public class BSMenuControllerScript : MenuControllerScript
 		case MenuType.sell:
 			sellMoney = 0;
 
-			Button button = GameObject.FindGameObjectsWithTag("MenuButton")[idx].GetComponent<Button>();
+			Button button = GameObject.FindGameObjectsWithTag("MenuButton").First(m => m.GetComponent<Step2ButtonScript>().idx == idx).GetComponent<Button>();
 
 			if (sellIdx[idx]) {
 				Debug.Log("売却解除");
@@ -663,7 +663,7 @@ public class BSMenuControllerScript : MenuControllerScript
 			}
 			break;
 		case MenuType.create:
-			step4(createIdx);
+			if (itemMaster.Count > 0) step4(createIdx);
 			break;
 		case MenuType.reforge:
 			step4(reforgeIdx);
@@ -746,7 +746,7 @@ public class BSMenuControllerScript : MenuControllerScript
 		WWW query = new WWW(string.Format("http://game-api.example/php/inhale/{0}/buy_weapon.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return query;
 		Debug.Log(query.text);
-		if (query.text.Length >= 3 && (query.error != null || query.text.Substring(0, 3) == "ERR")) {
+		if (query.error != null || (query.text.Length >= 3 && query.text.Substring(0, 3) == "ERR")) {
 			CommonManagerScript.Instance.connectErrFunc(query.text, null);
 			yield break;
 		}
@@ -790,7 +790,7 @@ public class BSMenuControllerScript : MenuControllerScript
 
 		WWW query = new WWW(string.Format("http://game-api.example/php/inhale/{0}/sell_weapon.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return query;
-		if (query.text.Length >= 3 && (query.error != null || query.text.Substring(0, 3) == "ERR")) {
+		if (query.error != null || (query.text.Length >= 3 && query.text.Substring(0, 3) == "ERR")) {
 			CommonManagerScript.Instance.connectErrFunc(query.text, null);
 			yield break;
 		}
@@ -873,7 +873,7 @@ public class BSMenuControllerScript : MenuControllerScript
 		WWW query = new WWW(string.Format("http://game-api.example/php/inhale/{0}/create_weapon.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return query;
 		Debug.Log(query.text);
-		if (query.text.Length >= 3 && (query.error != null || query.text.Substring(0, 3) == "ERR")) {
+		if (query.error != null || (query.text.Length >= 3 && query.text.Substring(0, 3) == "ERR")) {
 			CommonManagerScript.Instance.connectErrFunc(query.text, null);
 			yield break;
 		}
@@ -932,7 +932,7 @@ public class BSMenuControllerScript : MenuControllerScript
 		WWW query = new WWW(string.Format("http://game-api.example/php/inhale/{0}/reforge_weapon.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return query;
 		Debug.Log(query.text);
-		if (query.text.Length >= 3 && (query.error != null || query.text.Substring(0, 3) == "ERR")) {
+		if (query.error != null || (query.text.Length >= 3 && query.text.Substring(0, 3) == "ERR")) {
 			CommonManagerScript.Instance.connectErrFunc(query.text, null);
 			yield break;
 		}
