@@ -516,8 +516,22 @@ public class SoulMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW(string.Format("http://game-server.example/php/inhale/{0}/levelup_benefit.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
 			
-        if (!(result.text.Length < 3 || result.error == null && result.text.Substring(0, 3) != "ERR"))
+        if (result.error != null || result.text.Length < 3 || result.text.Substring(0, 3) == "ERR")
         {
+            switch (mnType [step1Idx]) {
+            case MenuType.timeLv:
+                DataManagerScript.Instance.userData.timeLv--;
+                break;
+            case MenuType.dropLv:
+                DataManagerScript.Instance.userData.dropLv--;
+                break;
+            case MenuType.rareLv:
+                DataManagerScript.Instance.userData.rareLv--;
+                break;
+            case MenuType.goldLv:
+                DataManagerScript.Instance.userData.goldLv--;
+                break;
+            }
             CommonManagerScript.Instance.connectErrFunc(result.text, null);
             yield break;
         }
