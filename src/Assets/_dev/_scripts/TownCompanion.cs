@@ -60,6 +60,7 @@ public class TownCompanion : MonoBehaviour
 		}
 			
 		//仮モデルを消す
+		if(grandObject != null) grandObject.transform.parent = transform;
 		Destroy(otherObj);
 
 		//ソウルの情報を取得
@@ -70,6 +71,7 @@ public class TownCompanion : MonoBehaviour
 		//ソウルのモデルを表示
 		if(sm2 != null)
 		{
+			if(grandObject != null) Destroy(grandObject);
 			grandObject = Instantiate(Resources.Load ("Prefabs/Chr/" + sm2.sm.fileName) as GameObject);
 			grandObject.transform.position = transform.position;
 			grandObject.transform.rotation = transform.rotation;
