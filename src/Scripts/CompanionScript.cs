@@ -385,6 +385,7 @@ public class CompanionScript : Human {
 			AnimatorStateInfo currentBaseState = anim.GetCurrentAnimatorStateInfo(0);
 
 			//セリフ表示
+			hukidasiList.RemoveAll (h => h == null);
 			if (hukidasiList.Count == 0) {
 				if (chrParam.hp >= chrParam.maxHp * 0.2f && chrParam.hp < chrParam.maxHp * 0.4f) {
 					Hukidasi("ちょっとやばいかも",2f);
