@@ -671,7 +671,7 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 
 			exeMoney = 0;
 
-			Button btn = GameObject.FindGameObjectsWithTag("MenuButton")[idx].GetComponent<Button>();
+			Button btn = objArray.Where(b => b.GetComponent<Step3ButtonScript>().idx == idx).First().GetComponent<Button>();
 
 			if(extractIdx[idx]) {
 				Debug.Log("抽出解除");
@@ -781,6 +781,7 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 
 
 			decideButtonObj.transform.FindChild("Text").GetComponent<Text>().text = "合　成";
+			exeMoney = 0;
 			moneyObj.GetComponent<Text>().text = "合成価格 0G";
 		
 			
@@ -1062,6 +1063,10 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 				
 				
 				comObj.GetComponent<Step4ButtonScript>().idx = itemIdx4;
+				if(itemIdx4 == 0) {
+					skillIdx = 0;
+					comObj.GetComponent<Button>().interactable = false;
+				}
 				comObj.transform.FindChild("NameText").gameObject.GetComponent<Text>().text = c.im.name;
 				comObj.transform.FindChild("NameText").gameObject.GetComponent<Text>().color = CommonManagerScript.Instance.GetRareColor(1);
 				comObj.transform.FindChild("ParamText").gameObject.GetComponent<Text>().text =
@@ -1618,8 +1623,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		yield return (result);																//通信完了まで待機
 		
 		Debug.Log(result.text);
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && result.text.Length >= 3 &&
+		    result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
 			Debug.Log("抽出完了");
 			DataManagerScript.Instance.itemData.Clear();
 
@@ -1679,8 +1684,11 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		float acc = 0f;
 		float eva = 0f;
 		
-		for(int i = 0 ; i < combineIdx.Where(m => m == true).Count() ; i++) {
+		for(int i = 0 ; i < combineIdx.Count ; i++) {
 
+				if(!combineIdx[i]) {
+					continue;
+				}
 				if(strItemSeq != string.Empty) {
 					strItemSeq += ",";
 				}
@@ -1761,8 +1769,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		yield return (result);																//通信完了まで待機
 		
 		Debug.Log(result.text);
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("合成完了");
 			DataManagerScript.Instance.itemData.Clear();
 			
@@ -1890,8 +1898,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		yield return (result);																//通信完了まで待機
 		
 		Debug.Log(result.text);
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("開発開始設定完了");
 			DataManagerScript.Instance.itemData.Clear();
 			
@@ -1937,8 +1945,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		yield return (result);																//通信完了まで待機
 		
 		Debug.Log(result.text);
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("開発完了");
 			DataManagerScript.Instance.itemData.Clear();
 			
@@ -1981,14 +1989,14 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		WWW result = new WWW(string.Format("http://game-api.example/php/inhale/{0}/equip_skill.php",CommonManagerScript.Instance.GetSqlVersion) , form.data);	//通信発信
 		yield return (result);																//通信完了まで待機
 		
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("スキル設定完了");
 
 			if(step4Idx == 0) {
-				DataManagerScript.Instance.weaponData[equipIdx].equipSkill1 = skillIdx;
+				weaponData[equipIdx].equipSkill1 = skillIdx;
 			}else {
-				DataManagerScript.Instance.weaponData[equipIdx].equipSkill2 = skillIdx;
+				weaponData[equipIdx].equipSkill2 = skillIdx;
 			}
 			step4(equipIdx);
 		} else {
@@ -2010,8 +2018,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		WWW result = new WWW(string.Format("http://game-api.example/php/inhale/{0}/buy_soul.php",CommonManagerScript.Instance.GetSqlVersion) , form.data);	//通信発信
 		yield return (result);																//通信完了まで待機
 		
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("購入完了");
 			
 			LoadObjScript.Instance.SetSoulData (result.text);
@@ -2060,8 +2068,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		WWW result = new WWW(string.Format("http://game-api.example/php/inhale/{0}/rankup_soul.php",CommonManagerScript.Instance.GetSqlVersion) , form.data);	//通信発信
 		yield return (result);																//通信完了まで待機
 		
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("強化完了");
 			
 			GameObject objCanvas = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
@@ -2113,8 +2121,8 @@ public class SoulMenuControllerScript_bak : MenuControllerScript {
 		WWW result = new WWW(string.Format("http://game-api.example/php/inhale/{0}/recover_soul.php",CommonManagerScript.Instance.GetSqlVersion) , form.data);	//通信発信
 		yield return (result);																//通信完了まで待機
 		
-		if (result.text.Length < 3 ||
-		    result.error == null && result.text.Substring(0, 3) != "ERR") {														//成功かどうかの判定
+		if (result.error == null && (result.text.Length < 3 ||
+		    result.text.Substring(0, 3) != "ERR")) {														//成功かどうかの判定
 			Debug.Log("回復完了");
 			
 			GameObject objCanvas = GameObject.Find("Canvas").transform.FindChild("MainPanel").gameObject;
