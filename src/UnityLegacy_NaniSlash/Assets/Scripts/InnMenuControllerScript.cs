@@ -684,7 +684,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/rest_soul2.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
 		Debug.Log (result.text);
-		if (result.text.Length < 3 || result.error == null && result.text.Substring (0, 3) != "ERR") {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("休息完了");
 			foreach(CompanionData cmpData in DataManagerScript.Instance.comData){
 				cmpData.soulData.waitTime = "0000-00-00 00:00:00";
@@ -725,7 +725,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		WWW result = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/appraisal_acc.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
 		Debug.Log (result.text);
-		if (result.text.Length < 3 || result.error == null && result.text.Substring (0, 3) != "ERR") {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("鑑定完了");
 			LoadObjScript.Instance.SetAccData (result.text);
 			appraisalData [step2Idx].itemNum--;
@@ -787,7 +787,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		form.AddField ("userSeq", DataManagerScript.Instance.userData.seq);
 		WWW result = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/get_remains.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
-		if (result.text.Length < 3 || result.error == null && result.text.Substring (0, 3) != "ERR") {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品一覧取得完了");
 			var canvasObj = GameObject.Find ("Canvas").transform.FindChild ("MainPanel").gameObject;
 			var contentObject = GameObject.Find("Content");
@@ -818,7 +818,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		form.AddField ("seq", seq);
 		WWW result = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/get_rcv_remains.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
-		if (result.text.Length < 3 || result.error == null && result.text.Substring (0, 3) != "ERR") {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品受取対象取得完了");
 			JsonData data = LitJson.JsonMapper.ToObject(result.text);
 			rcevForm.AddField ("itemCount", data.Count);
@@ -835,7 +835,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		}
 		WWW result2 = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/rcv_remains.php", CommonManagerScript.Instance.GetSqlVersion), rcevForm.data);
 		yield return result2;
-		if (result2.text.Length < 3 || result2.error == null && result2.text.Substring (0, 3) != "ERR") {
+		if (result2.error == null && (result2.text.Length < 3 || result2.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("遺品受取完了");
 			DataManagerScript.Instance.itemData.Clear ();
 			LoadObjScript.Instance.SetItemData(result2.text);
@@ -864,7 +864,7 @@ public class InnMenuControllerScript : MenuControllerScript {
 		form.AddField ("money", money[step3Idx]);
 		WWW result = new WWW (string.Format ("http://game-server.example/php/inhale/{0}/expand_storage.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
 		yield return result;
-		if (result.text.Length < 3 || result.error == null && result.text.Substring (0, 3) != "ERR") {
+		if (result.error == null && (result.text.Length < 3 || result.text.Substring (0, 3) != "ERR")) {
 			Debug.Log ("倉庫拡張完了");
 			var canvasObj = GameObject.Find ("Canvas").transform.FindChild ("MainPanel").gameObject;
 			var resultObj = Instantiate (Resources.Load ("Prefabs/UI/buyResultText") as GameObject);
