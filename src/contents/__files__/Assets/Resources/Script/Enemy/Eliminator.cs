@@ -61,6 +61,7 @@ public class Eliminator : Human
 					zAngle = 0;
 				}
 			}else{
+				startTime = Time.timeSinceLevelLoad;
 				foreach (GameObject g in playerobjs) {
 					float yaw = GetAim (new Vector2 (g.transform.position.x,g.transform.position.z), new Vector2 (transform.position.x,transform.position.z));
 					xAngle -= Mathf.Sin (yaw * Mathf.Deg2Rad) * 0.1f;
