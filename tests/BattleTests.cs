@@ -1,5 +1,5 @@
-// Battle: the hero (J15), the companion (J16), the dungeon floors (J17) and the tutorial (J22), through the scene table,
-// the prefab and animator data and the server stand-in. A battle is reached the way the brief allows: a new game
+// Battle: the hero, the companion, the dungeon floors and the tutorial, through the scene table,
+// the prefab and animator data and the server stand-in. A battle is reached from the start: a new game
 // registers an account (server stand-in: a new account stands at dungeon layer 1), loading fills the DataManager,
 // then "BattleScene" is loaded.
 using System;
@@ -55,7 +55,7 @@ public class BattleTests
             .OrderBy(c => Vector3.Distance(c.transform.position, from.transform.position)).FirstOrDefault();
     }
 
-    // ---- J15 the hero ----
+    // ---- the hero ----
     [Fact]
     public void HeroMovesWithTheStickAttacksAndUsesASkill()
     {
@@ -111,7 +111,7 @@ public class BattleTests
         Assert.Null(TestGame.Find("CameraButton"));
     }
 
-    // ---- J16 the companion ----
+    // ---- the companion ----
     [Fact]
     public void CompanionFollowsFightsAndTalks()
     {
@@ -152,7 +152,7 @@ public class BattleTests
         Assert.True(called, "the companion did not call the enemy out");
     }
 
-    // ---- J17 the floors ----
+    // ---- the floors ----
     [Fact]
     public void FloorEnemiesAppearADropIsPickedUpAndTheGateLeadsDown()
     {
@@ -217,7 +217,7 @@ public class BattleTests
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("ResultScene"), 8), "no result");
     }
 
-    // ---- J22 the tutorial ----
+    // ---- the tutorial ----
     [Fact]
     public void TutorialGateLeadsToEvent76()
     {

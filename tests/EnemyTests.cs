@@ -1,4 +1,4 @@
-// J18 enemies and J19 bosses: each one, put near the hero on a battle floor, closes in, hurts the hero, takes the
+// Enemies and bosses: each one, put near the hero on a battle floor, closes in, hurts the hero, takes the
 // hero's blows, dies, and its exp and drop arrive; bosses also use a special or summon and leave the boss drop.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The town's shop, mail, option and purchase menus (jobs J5, J6, J10, J11, J12, J13), run from the start: a returning
+// The town's shop, mail, option and purchase menus, run from the start: a returning
 // player loads into "MainScene", walks up to a shop (placed beside it) and taps; the menus talk to the server stand-in.
 using System;
 using System.Linq;
@@ -78,7 +78,7 @@ public class ShopTests
         return UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.text == text);
     }
 
-    // ---- one run per job ----
+    // ---- one run per menu ----
 
     [Fact]
     public void BlacksmithSellsAWeaponToThePlayer()

@@ -1,4 +1,4 @@
-// J23 (sound: BGMManagerScript and the mixer) and J24 (the stand-alone scripts: ToolScene and the effect prefabs).
+// Sound (BGMManagerScript and the mixer) and the stand-alone scripts (ToolScene and the effect prefabs).
 using System.IO;
 using System.Linq;
 using GameServerStub;
@@ -9,7 +9,7 @@ using Xunit;
 
 public class SoundAndToolTests
 {
-    // J23: LoadScene starts the music of the scene it sends the player to (the opening event and the tutorial floor for a
+    // LoadScene starts the music of the scene it sends the player to (the opening event and the tutorial floor for a
     // new game, the dungeon of the saved depth on a restart), the battle's stop button pauses and resumes it, and the saved
     // volume options reach the mixer.
     [Fact]
@@ -44,7 +44,7 @@ public class SoundAndToolTests
         Assert.True(mixer.GetFloat("SEVolume", out volume));
         Assert.Equal(0f, volume, 2);
 
-        // the gates' portals turn to the camera (J24)
+        // the gates' portals turn to the camera
         var portal = TestGame.Find("NextFloorGate").transform.Find("Portal");
         Assert.True(Vector3.Angle(portal.forward, Camera.main.transform.position - portal.position) < 1f);
 
@@ -64,7 +64,7 @@ public class SoundAndToolTests
         Assert.True(mixer.GetFloat("BGMVolume", out volume));
         Assert.Equal(-80f, volume, 2);
 
-        // back in town on the next start: the town's music, and its marker spins (J24)
+        // back in town on the next start: the town's music, and its marker spins
         SaveManagerScript.Save("GetData", new GetData { saveKbn = 0 });
         PlayerPrefs.Save();
         TestGame.Start(dir);
@@ -79,7 +79,7 @@ public class SoundAndToolTests
         Assert.NotEqual(angle, marker.eulerAngles.y);
     }
 
-    // J24: the tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
+    // The tool scene's scripts log the server's accounts, download test.txt, lay the 20x20 grid, combine the
     // tiles, fade their texts and spin or end their effects; the effect prefabs end on their own, the Demon King's
     // wings flap. (The gates' portal and the town marker are checked on the way, in the music test.)
     [Fact]

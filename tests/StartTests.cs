@@ -1,4 +1,4 @@
-// The start: title (J1), new game and account link (J2), loading (J3), saving across a restart (J23); then
+// The start: title, new game and account link, loading, saving across a restart; then
 // LoadObjScript's routing by PrepareData.firstPlayKbn / GetData.saveKbn and the error paths of the start's server calls.
 using System.Security.Cryptography;
 using System.Text;
@@ -53,10 +53,10 @@ public class StartTests
         return sb.ToString();
     }
 
-    // ---- the jobs ----
+    // ---- the start ----
 
     [Fact]
-    public void J1_TitleTap_NewPlayerGetsFirstPlayBox_ReturningPlayerIsCheckedIntoTown()
+    public void TitleTap_NewPlayerGetsFirstPlayBox_ReturningPlayerIsCheckedIntoTown()
     {
         TestGame.Start();
         Assert.Equal("TOUCH TO START", TextOf("TouchToStartText"));
@@ -76,7 +76,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J2_NewGameRegistersTheAccount_ThenALinkOnAnotherPhoneBringsItBack()
+    public void NewGameRegistersTheAccount_ThenALinkOnAnotherPhoneBringsItBack()
     {
         NewGame();
         Loaded();
@@ -107,7 +107,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J3_LoadingFillsTheGaugesLoadsMasterAndUserTables_ThenTheOpeningEvent()
+    public void LoadingFillsTheGaugesLoadsMasterAndUserTables_ThenTheOpeningEvent()
     {
         NewGame();
         var gauge1 = TestGame.Find("LoadingGauge1").GetComponent<RectTransform>();
@@ -134,7 +134,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J23_WhatTheFirstRunSavedIsReadBackBySecondStart()
+    public void WhatTheFirstRunSavedIsReadBackBySecondStart()
     {
         var dir = NewGame();
         Loaded();

@@ -1,4 +1,4 @@
-// J20 story events ("EventScene": EventManagerScript starts EventNNNN for CommonManagerScript.eventNo) and J21 the
+// Story events ("EventScene": EventManagerScript starts EventNNNN for CommonManagerScript.eventNo) and the
 // result ("ResultScene": ResultInitScript, ResultBackScript). A registered player comes from the real start (title →
 // new game → LoadScene registers the account); the tests then set the state the game sets before it loads the scene
 // (eventNo, or getData and the flags after a run) and load the scene through the scene table.
@@ -12,7 +12,7 @@ using Xunit;
 
 public class StoryTests
 {
-    // ---------------------------------------------------------------- J20
+    // ---------------------------------------------------------------- story events
 
     [Fact]
     public void EventsPlayFromTheirNumbersAndEndWhereTheirCodeSays()
@@ -195,7 +195,7 @@ public class StoryTests
         }
     }
 
-    // ---------------------------------------------------------------- J21
+    // ---------------------------------------------------------------- the result
 
     // After an escape from floor 3: the tally is shown, sent (update_result2.php), the weapon and accessory lists are
     // reloaded; the hero levels up twice (25 exp from Lv 1: 10 + 11 needed); back → the town.

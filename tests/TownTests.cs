@@ -1,4 +1,4 @@
-// The town ("MainScene") and its menus: J4 town, J7 equipment, J8 companion, J9 inn, J14 quest; then the rules the
+// The town ("MainScene") and its menus: town, equipment, companion, inn, quest; then the rules the
 // menus rest on. Each test enters the town the way a returning player does: a first start registers the account
 // (new game → loading), then a second start from the same data folder, with PrepareData saying the story start is
 // done, logs in and loads the town.
@@ -57,9 +57,9 @@ public class TownTests
         return GameObject.FindGameObjectsWithTag("MenuButton").Select(b => HostGame.LabelOf(b.transform)).ToArray();
     }
 
-    // ---- J4 town ----
+    // ---- town ----
     [Fact]
-    public void J4_StickWalksTheHeroToTheClosetAndTheEdgeLeadsOut()
+    public void StickWalksTheHeroToTheClosetAndTheEdgeLeadsOut()
     {
         EnterTown();
         Assert.False(TestGame.Find("Controller1") != null);
@@ -98,9 +98,9 @@ public class TownTests
         Assert.True(TestGame.RunUntil(() => TestGame.SceneIs("StageSelectScene"), 5));
     }
 
-    // ---- J7 equipment ----
+    // ---- equipment ----
     [Fact]
-    public void J7_ChangingTheWeaponChangesTheStatusAndIsSaved()
+    public void ChangingTheWeaponChangesTheStatusAndIsSaved()
     {
         var accountCd = EnterTown();
         TalkAt(SceneTable.TownCloset);
@@ -122,9 +122,9 @@ public class TownTests
         Assert.Equal(longSword.SEQ, server.Souls.Find(s => s.SEQ == server.User.SOUL_SEQ).WEAPON_SEQ);
     }
 
-    // ---- J8 companion ----
+    // ---- companion ----
     [Fact]
-    public void J8_CompanionGetsAWeaponThenJoinsForTheQuest()
+    public void CompanionGetsAWeaponThenJoinsForTheQuest()
     {
         var accountCd = EnterTown();
         // the swordsman (soul 2, comData[1]) stands first in line; near him his bubble shows, a tap opens his menu
@@ -158,9 +158,9 @@ public class TownTests
         Assert.True((cmp.transform.position - Player.transform.position).magnitude < gap - 1f, "companion stayed");
     }
 
-    // ---- J9 inn ----
+    // ---- inn ----
     [Fact]
-    public void J9_InnRestsTheSoulsExpandsTheChestAndReplaysAnEvent()
+    public void InnRestsTheSoulsExpandsTheChestAndReplaysAnEvent()
     {
         var tired = DateTime.Now.AddMinutes(-20).ToString("yyyy-MM-dd HH:mm:ss");
         var accountCd = EnterTown(a => a.Souls.Find(s => s.SOUL_SEQ == 2).WAIT_TIME = tired);
@@ -199,9 +199,9 @@ public class TownTests
         Assert.False(CommonManagerScript.Instance.browsingFlg);
     }
 
-    // ---- J14 quest ----
+    // ---- quest ----
     [Fact]
-    public void J14_PickingAQuestAndConfirmingFadesIntoBattle()
+    public void PickingAQuestAndConfirmingFadesIntoBattle()
     {
         EnterTown();
         TalkAt(SceneTable.TownQuester);
