@@ -31,7 +31,7 @@ public static partial class SceneTable
 
     public static GameObject Obj(string name, Vector3 position, string tag = null)
     {
-        var go = Obj(name, (Transform)null, tag);
+        var go = Obj(name, null, tag);
         go.transform.position = position;
         return go;
     }
@@ -64,7 +64,7 @@ public static partial class SceneTable
 
     public static GameObject Camera(string name = "Main Camera", Vector3? position = null)
     {
-        var go = Obj(name, (Transform)null, "MainCamera");
+        var go = Obj(name, null, "MainCamera");
         go.AddComponent<Camera>();
         if (position.HasValue) go.transform.position = position.Value;
         return go;

@@ -175,7 +175,7 @@ public class TownTests
         Assert.Equal(40, DataManagerScript.Instance.userData.soul);
         var server = GameServerHost.FindAccount(accountCd);
         Assert.Equal(40, server.User.SOUL);
-        Assert.Equal("0000-00-00 00:00:00", server.Souls.Find(s => s.SOUL_SEQ == 2).WAIT_TIME);
+        Assert.Equal(GameServerStub.Store.NoTime, server.Souls.Find(s => s.SOUL_SEQ == 2).WAIT_TIME);
         Assert.False(Hero.menuFlg);
 
         // the chest: the first four places cost 0 G

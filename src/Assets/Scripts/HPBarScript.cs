@@ -26,7 +26,7 @@ public class HPBarScript : MonoBehaviour
             // 倒されて消えたボスはゲージ0
             hSliderValue = 0;
         } else {
-            hSliderValue = (float)character.chrParam.hp / (float)character.chrParam.maxHp;
+            hSliderValue = (float)character.chrParam.hp / character.chrParam.maxHp;
         }
         if (hSliderValue > 1.0f) {
             hSliderValue = 1.0f;

@@ -52,7 +52,7 @@ public class Human : Character
         else if (bossFlg)
         {
             //ボス報酬の処理
-            GameObject bossDrop = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Etc/BossDrop"));
+            GameObject bossDrop = Instantiate((GameObject)Resources.Load("Prefabs/Etc/BossDrop"));
             bossDrop.transform.position = this.gameObject.transform.position;
         }
         else
@@ -62,7 +62,7 @@ public class Human : Character
         }
 
         //エフェクト
-        GameObject effect = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Effect/DeathEffect"));
+        GameObject effect = Instantiate((GameObject)Resources.Load("Prefabs/Effect/DeathEffect"));
         effect.transform.position = new Vector3(transform.position.x, transform.position.y + 0.5f, transform.position.z);
         Destroy(effect, 2f);
 

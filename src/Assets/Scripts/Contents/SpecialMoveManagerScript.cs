@@ -167,13 +167,12 @@ public class SpecialMoveManagerScript : MonoBehaviour
             default: //剣：十字斬り 長剣：回転斬り 双剣：乱れ斬り(範囲に連続ヒット)
                 string[] names = { "CrossSlash", "SpinSlash", "DualSlash" };
                 float[] times = { 0.5f, 1f, 1.5f };
-                int idx = weaponType;
-                hitObj = (GameObject)Instantiate(Resources.Load("Prefabs/Skill/" + names[idx]));
-                hitObj.transform.position = user.transform.position + user.transform.forward * (idx == 1 ? 0f : 1.5f);
+                hitObj = (GameObject)Instantiate(Resources.Load("Prefabs/Skill/" + names[weaponType]));
+                hitObj.transform.position = user.transform.position + user.transform.forward * (weaponType == 1 ? 0f : 1.5f);
                 hitObj.transform.rotation = user.transform.rotation;
                 hitObj.transform.SetParent(user.transform);
                 hitObj.GetComponent<RangeHitScript>().parentObject = user;
-                Destroy(hitObj, times[idx]);
+                Destroy(hitObj, times[weaponType]);
                 break;
         }
     }
