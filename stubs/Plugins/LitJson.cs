@@ -1,4 +1,4 @@
-// Stand-in for LitJson (LitJSON 0.x, the JSON library the game ships as source; not on NuGet).
+// Stand-in for LitJson (LitJSON 0.x, the JSON library the game ships as source; not served by the package registry here).
 // Only what src/ uses: JsonMapper.ToObject(string) -> JsonData; JsonData.Count, [int], [string], explicit casts,
 // GetInt/GetString (called directly and through IJsonWrapper), ToString(). Parsing is handed to Newtonsoft.Json.
 // Value typing follows LitJson: whole numbers that fit an int are Int, else Long; other numbers Double; a cast or

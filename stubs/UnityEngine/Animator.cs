@@ -1,7 +1,7 @@
 // Stand-in for Unity's Animator (Mecanim): a plain state machine, one layer ("Base Layer"), driven by the controller
-// data in Resources/animators.json. Nothing is animated; states, their times, tags and parameters are kept.
+// data in Resources/animators_*.json. Nothing is animated; states, their times, tags and parameters are kept.
 //
-// animators.json: { "Slime": { "default": "Idle", "length": 1.0,
+// animators_*.json: { "Slime": { "default": "Idle", "length": 1.0,
 //     "states":   { "Attack1": { "length": 0.8, "exit": "Idle", "tag": "Attack", "loop": false,
 //                                "behaviours": { "ElimAtk": { "state": 1 } } } },
 //     "triggers": { "Slash1": "Attack1",
@@ -48,7 +48,7 @@ namespace UnityEngine
 
     public partial class Animator : Behaviour
     {
-        // names the entry of animators.json (prefab data: "Animator": { "controller": "Slime" })
+        // names the entry of animators_*.json (prefab data: "Animator": { "controller": "Slime" })
         public string controllerName;
         string controller { get { return controllerName; } set { controllerName = value; } }
         RuntimeAnimatorController controllerAsset;
@@ -285,7 +285,7 @@ namespace UnityEngine
         }
     }
 
-    // ---- controller data (Resources/animators.json), read once and kept ----
+    // ---- controller data (Resources/animators_*.json), read once and kept ----
     internal sealed class AnimRule
     {
         public string to;
