@@ -244,13 +244,13 @@ public class GargoyleScript : Human
 				float tarZ = c.gameObject.transform.position.z - gameObject.transform.position.z;
 				float dirRotateZ = Mathf.Atan2(tarZ,tarX);
 				
-				Quaternion ppp;
-				ppp  = new Quaternion(); 
-				ppp.eulerAngles = new Vector3 (0, -dirRotateZ * Mathf.Rad2Deg + 90, 0);
+				Quaternion rot;
+				rot  = new Quaternion(); 
+				rot.eulerAngles = new Vector3 (0, -dirRotateZ * Mathf.Rad2Deg + 90, 0);
 				
 				int damage = c.gameObject.GetComponent<Character>().chrParam.SetDamage(chrParam,1);
 
-				c.gameObject.GetComponent<Character>().Damage(damage, ppp*Vector3.forward * 20, y,0,null);
+				c.gameObject.GetComponent<Character>().Damage(damage, rot*Vector3.forward * 20, y,0,null);
 			}
 		}
 	}
