@@ -331,7 +331,7 @@ public class LoadObjScript : MonoBehaviour {
         form.AddField("version", version);
 
         // 本番
-        WWW result_user = new WWW(string.Format("http://game-server.example/php/inhale/{0}/get_t_user2.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
+        WWW result_user = new WWW(string.Format("https://game-server.example/php/inhale/{0}/get_t_user2.php", CommonManagerScript.Instance.GetSqlVersion), form.data);
         yield return result_user;
 
         if (result_user.text == "[]" || (result_user.error == null && result_user.text.Substring(0, 3) != "ERR"))

@@ -41,7 +41,7 @@ public class RegisterAccountScript : MonoBehaviour {
         form.AddField("pass", GetSha256(pass));
         form.AddField("version", data_temp.version);
 
-        WWW result = new WWW(string.Format("http://game-server.example/php/inhale/{0}/register_account.php", CommonManagerScript.Instance.GetSqlVersion) ,form.data);
+        WWW result = new WWW(string.Format("https://game-server.example/php/inhale/{0}/register_account.php", CommonManagerScript.Instance.GetSqlVersion) ,form.data);
         yield return result;
         Debug.Log(result.text);
         if (result.text == "ERR_DUPLICATE") {
