@@ -225,6 +225,14 @@ public class StoryTests
         Assert.Equal(weapons + 1, WeaponRows());
         Assert.Equal(WeaponRows(), DataManagerScript.Instance.weaponData.Count);
         Assert.Equal(3, DataManagerScript.Instance.userData.lv);
+        // the main soul and its weapon level up the same way (Lv 1, 10 to go); the weapon list comes back with it
+        var soul = DataManagerScript.Instance.soulData.Single(s => s.seq == DataManagerScript.Instance.userData.soulSeq);
+        Assert.Equal((3, 4, 14), (soul.lv, soul.exp, soul.targetExp));
+        int serverSoulLv = 0;
+        GameServerHost.Edit(s => serverSoulLv = s.Accounts.Find(a => a.User.SEQ == userSeq).Souls.Find(x => x.SEQ == soul.seq).LV);
+        Assert.Equal(3, serverSoulLv);
+        var weapon = DataManagerScript.Instance.weaponData.Single(w => w.seq == soul.weaponSeq);
+        Assert.Equal((3, 4, 14), (weapon.lv, weapon.exp, weapon.targetExp));
         var items = DataManagerScript.Instance.itemData;   // the two new kinds: each its own number
         Assert.Equal(items.Count, items.Select(i => i.seq).Distinct().Count());
 

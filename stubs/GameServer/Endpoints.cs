@@ -575,7 +575,8 @@ namespace GameServerStub
 
         // update_result2.php: the end of a dungeon run. Escaped: gold, items, weapons and accessories are kept.
         // Died: the items become remains (遺品), weapons and accessories are lost. Answers "DATE<wait time>" when a
-        // companion went along (its 60-minute rest starts now), else "SUCCESS".
+        // companion went along (its 60-minute rest starts now), else "SUCCESS". The level and exp of the hero, the main
+        // soul and its weapon are stored as sent.
         static string UpdateResult(Account a, Form f)
         {
             UserRow u = a.User;
@@ -591,7 +592,13 @@ namespace GameServerStub
             u.KILL_ENEMY_NUM = f.Int("killEnemyNum", u.KILL_ENEMY_NUM); u.GET_LEGEND = f.Int("getLegend", u.GET_LEGEND);
             for (int i = 0; i < 50; i++) a.Layers[i] = f.Int("layer" + (i + 1), a.Layers[i]);
             SoulRow main = a.Souls.Find(s => s.SEQ == u.SOUL_SEQ);
-            if (main != null) { main.DIE_FLG = f.Int("dieFlg"); main.UPD_DATE = Now(); }
+            if (main != null)
+            {
+                main.DIE_FLG = f.Int("dieFlg"); main.UPD_DATE = Now();
+                main.LV = f.Int("soulLv", main.LV); main.TARGET_EXP = f.Int("soulTargetExp", main.TARGET_EXP); main.EXP = f.Int("soulExp", main.EXP);
+                WeaponRow w = a.Weapons.Find(x => x.SEQ == main.WEAPON_SEQ);   // the main soul's weapon
+                if (w != null) { w.LV = f.Int("weaponLv", w.LV); w.TARGET_EXP = f.Int("weaponTargetExp", w.TARGET_EXP); w.EXP = f.Int("weaponExp", w.EXP); }
+            }
 
             var items = new List<RemainsItem>();
             for (int i = 1; i <= f.Int("itemCount"); i++)

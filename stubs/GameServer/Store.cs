@@ -36,7 +36,7 @@ namespace GameServerStub
         public int SP_ABILITY1, SP_VALUE1_1, SP_VALUE1_2, SP_VALUE1_3, SP_ABILITY2, SP_VALUE2_1, SP_VALUE2_2, SP_VALUE2_3;
         public int SP_ABILITY3, SP_VALUE3_1, SP_VALUE3_2, SP_VALUE3_3, GOLD, SORT_NO;
     }
-    public class WeaponRow : EquipRow { public int WEAPON_SEQ, WEAPON_TYPE, EQUIP_SKILL1, EQUIP_SKILL2; }
+    public class WeaponRow : EquipRow { public int WEAPON_SEQ, WEAPON_TYPE, LV = 1, TARGET_EXP = 10, EXP, EQUIP_SKILL1, EQUIP_SKILL2; }
     public class AccRow : EquipRow { public int ACC_SEQ; }
 
     public class ItemRow

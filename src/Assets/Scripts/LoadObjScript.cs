@@ -531,6 +531,9 @@ public class LoadObjScript : MonoBehaviour {
             tempData.rare = (int)jd[i]["RARE"];
             tempData.weaponSeq = (int)jd[i]["WEAPON_SEQ"];
             tempData.weaponType = (int)jd[i]["WEAPON_TYPE"];
+            tempData.lv = (int)jd[i]["LV"];
+            tempData.targetExp = (int)jd[i]["TARGET_EXP"];
+            tempData.exp = (int)jd[i]["EXP"];
             tempData.name = (string)jd[i]["NAME"];
             tempData.hp = (int)jd[i]["HP"];
             tempData.sp = (int)jd[i]["SP"];

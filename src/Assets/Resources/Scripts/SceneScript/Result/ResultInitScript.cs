@@ -205,6 +205,9 @@ public class ResultInitScript : MonoBehaviour
             SsExp = SsExp - SsTargetExp;
             SsTargetExp = SsTargetExp + (int)(SsLv * (SsLv - 1) * 0.5f);
         }
+        form.AddField("soulLv", SsLv);
+        form.AddField("soulTargetExp", SsTargetExp);
+        form.AddField("soulExp", SsExp);
         
         if (!CommonManagerScript.Instance.escapeFlg)
         {
@@ -225,6 +228,9 @@ public class ResultInitScript : MonoBehaviour
             wExp = wExp - wTargetExp;
             wTargetExp = wTargetExp + (int)(wLv * (wLv - 1) * 0.5f);
         }
+        form.AddField("weaponLv", wLv);
+        form.AddField("weaponTargetExp", wTargetExp);
+        form.AddField("weaponExp", wExp);
         form.AddField("itemCount", DataManagerScript.Instance.getData.itemList.Count());
         int itemNo=0;
         foreach (Item data in DataManagerScript.Instance.getData.itemList)
@@ -339,6 +345,9 @@ public class ResultInitScript : MonoBehaviour
             userData.lv = lv;
             userData.targetExp = targetExp;
             userData.exp = exp;
+            soulData.lv = SsLv;
+            soulData.targetExp = SsTargetExp;
+            soulData.exp = SsExp;
             if (result.text.Substring(0, 4) == "DATE" && CommonManagerScript.Instance.cmpNum >= 0)
             {
                 DataManagerScript.Instance.comData[CommonManagerScript.Instance.cmpNum].soulData.waitTime = result.text.Substring(4);
