@@ -1,5 +1,6 @@
 // Scene table: ToolScene, a small extra scene for the game's stand-alone test scripts that no scene of the game
-// loads (DBManagerScript, DownloadManagerScript, SetPasCallTestScript, MeshCombineTest, FadeInText, FadeOutText), and
+// loads (DBManagerScript, DownloadManagerScript, SetPasCallTestScript, MeshCombineTest, QuadCombineScript, FadeInText,
+// FadeOutText), and
 // the effect scripts that no prefab the game loads fits (RotateSlashEffect, SpearRotateScript, ScrewScript).
 // Reached with the host command `scene ToolScene`.
 using UnityEngine;
@@ -13,7 +14,8 @@ public static partial class SceneTable
         Obj("DBManager").AddComponent<DBManagerScript>();
         Obj("DownloadManager").AddComponent<DownloadManagerScript>();
         Obj("SetPasCallTest").AddComponent<SetPasCallTestScript>();
-        MeshCombineTiles();
+        CombineTiles<MeshCombineTest>("MeshCombineTest", "Tile", new Vector3(0, 0, 0));
+        CombineTiles<QuadCombineScript>("QuadCombine", "Quad", new Vector3(0, 0, 20));
         var slash = Obj("SlashEffect", new Vector3(0, 1, 0));
         slash.AddComponent<Animator>().controllerName = "SlashEffect";
         slash.AddComponent<RotateSlashEffect>();
@@ -25,21 +27,22 @@ public static partial class SceneTable
         UI("FadeOutText", panel, "FADE OUT").AddComponent<FadeOutText>();
     }
 
-    // MeshCombineTest packs its grandchildren (static tiles, two textures) into one atlas and one mesh.
-    static void MeshCombineTiles()
+    // MeshCombineTest packs its grandchildren (static tiles, two textures) into one atlas and one mesh;
+    // QuadCombineScript merges them into one mesh.
+    static void CombineTiles<T>(string name, string tileName, Vector3 at) where T : Component
     {
-        var root = Obj("MeshCombineTest");
+        var root = Obj(name);
         root.AddComponent<MeshFilter>();
         root.AddComponent<MeshRenderer>();
-        root.AddComponent<MeshCombineTest>();
+        root.AddComponent<T>();
         var textures = new[] { new Texture2D(32, 32) { name = "tileA" }, new Texture2D(32, 32) { name = "tileB" } };
         for (int g = 0; g < 2; g++)
         {
-            var group = Obj("Tiles" + (g + 1), root.transform);
+            var group = Obj(tileName + "s" + (g + 1), root.transform);
             for (int i = 0; i < 3; i++)
             {
-                var tile = Obj("Tile" + (g + 1) + "_" + (i + 1), group.transform);
-                tile.transform.position = new Vector3(i * 4f, 0, g * 4f);
+                var tile = Obj(tileName + (g + 1) + "_" + (i + 1), group.transform);
+                tile.transform.position = at + new Vector3(i * 4f, 0, g * 4f);
                 tile.isStatic = true;
                 tile.AddComponent<MeshFilter>().mesh = Quad();
                 tile.AddComponent<MeshRenderer>().material = new Material { mainTexture = textures[(g + i) % 2] };

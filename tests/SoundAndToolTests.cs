@@ -103,6 +103,8 @@ public class SoundAndToolTests
         var combined = GameObject.Find("MeshCombineTest");
         Assert.Equal(6 * 4, combined.GetComponent<MeshFilter>().mesh.vertexCount);
         Assert.Null(TestGame.Find("Tile1_1"));   // the combined tiles are hidden
+        Assert.Equal(6 * 4, GameObject.Find("QuadCombine").GetComponent<MeshFilter>().mesh.vertexCount);
+        Assert.Null(TestGame.Find("Quad2_3"));
 
         var fadeIn = TestGame.Find("FadeInText").GetComponent<Text>();
         var fadeOut = TestGame.Find("FadeOutText").GetComponent<Text>();

@@ -40,6 +40,10 @@ public class QuadCombineScript : MonoBehaviour {
             mergedMesh.SetIndices(triangles.ToArray(), MeshTopology.Quads, 0);
             mergedMesh.SetUVs(0, uvs);
             mergedMesh.RecalculateNormals();
+            GetComponent<MeshFilter>().mesh = mergedMesh;
+            foreach (var child in allChildren) {
+                child.SetActive(false);
+            }
             
         }
 	}
